@@ -1,0 +1,50 @@
+using System.Data.SqlClient;
+using System.Linq;
+
+namespace TalmeVel.SQL_Database_Management
+{
+	#region spGetAmboEmail
+	/// <summary>
+	/// Installs GetAmboEmail, which returns contact entries for active members who want ambo data
+	/// and have not disabled notifications.
+	/// </summary>
+	class spGetAmboEmail : SqlDbMgmt
+	{
+		string entityName = "GetAmboEmail";
+		string entityType = "Procedure";
+
+		public spGetAmboEmail() { }
+
+		public override void Execute(SqlConnection conn, bool isPrimary)
+		{
+			Prepare(conn, false);
+			FillRoutinesTable(true);
+			if (!CheckForUpdate(this.entityType, this.entityName, 1, 2))
+			{
+				InstallRoutine(1, 2);
+			}
+		}
+
+		/// <summary>
+		/// This overload does nothing, not even Prepare.
+		/// </summary>
+		public override void Execute(SqlConnection conn, bool isPrimary, int changeNumber)
+		{
+		}
+
+		void InstallRoutine(int majorVersion, int minorVersion)
+		{
+			string generateMethod = GetGenerateMethod(this.entityType, this.entityName);
+			string createRoutine =
+				generateMethod + @" " + this.entityType + @" [dbo].[" + this.entityName + @"]
+				as
+				begin
+					select contactRef, WantWx, WantMap from MemberContact a join Members b on a.memberIdx = b.idx where b.Active = 1 and b.wantAmboData = 1 and b.disableAllNotifications = 0
+				end ";
+
+			ExecuteNonQuery(createRoutine, "InstallRoutine");
+			SetVersionInfo(this.entityType, this.entityName, majorVersion, minorVersion);
+		}
+	}
+	#endregion spGetAmboEmail
+}

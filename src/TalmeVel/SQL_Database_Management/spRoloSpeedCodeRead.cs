@@ -1,0 +1,67 @@
+using System.Data.SqlClient;
+using System.Windows.Forms;
+namespace TalmeVel.SQL_Database_Management
+{
+    /// <summary>
+    /// 
+    /// *****************************************************************************************
+    /// !!!!!STORED PROCEDURE MANAGER!!!!!
+    /// *****************************************************************************************
+    /// to edit a stored procedure change:
+    /// 1) entityName to the new name of the stored procedure
+    /// 2) the minor or major version number
+    /// 3) the routine->SQLtext method's sql text
+    /// 
+    /// </summary>
+    class spRoloSpeedCodeRead : SqlDbMgmt
+    {
+        private string entityName = "RoloSpeedCodeRead";
+        private string entityType = "Procedure";
+
+        public spRoloSpeedCodeRead()
+        {
+
+        }
+
+        /// <summary>
+        /// Only the primary instance installs or upgrades this procedure.
+        /// </summary>
+        public override void Execute(SqlConnection conn, bool isPrimary)
+        {
+            if (isPrimary)
+            {
+                Prepare(conn, false);
+                FillRoutinesTable(true);
+                // The version pair checked here must match the one passed to InstallRoutine.
+                if (!CheckForUpdate(entityType, entityName, 1, 1))
+                {
+                    InstallRoutine(1, 1);
+                }
+            }
+        }
+        public override void Execute(SqlConnection conn, bool isPrimary, int changeNumber)
+        {
+            Prepare(conn, false);
+            FillRoutinesTable(true);
+        }
+
+        private void InstallRoutine(int majorVersion, int minorVersion)
+        {
+            string genMeth = GetGenerateMethod(entityType, entityName);
+
+            // Rows with a null or empty speedCode are left out, so the list holds only entries
+            // that have a code, sorted by code.
+            string sqlText = genMeth + " " + entityType + " [dbo].[" + entityName + @"]
+				as
+				begin
+					select idx, speedCode from Rolodex where speedCode is not null and speedCode not like '' order by speedCode
+				end
+				";
+
+            this.ExecuteNonQuery(sqlText, "InstallRoutine");
+
+            // The version is recorded only after the procedure text has been executed.
+            this.SetVersionInfo(entityType, entityName, majorVersion, minorVersion);
+        }
+    }
+}
