@@ -367,6 +367,7 @@ namespace TalmeVel
                                  "Please contact your administrator for the proper values to apply to your configuration data.\r\n" +
                                  "Program terminating at this time.");
           Application.Exit();
+          tData.workElement = workItems.Count;
           return;
         }
       }

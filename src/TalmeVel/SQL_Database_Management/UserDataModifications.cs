@@ -1,9 +1,6 @@
 using System;
 using System.Linq;
 using System.Data.SqlClient;
-using LogDll;
-using ESSTimeConversion;
-using ESSData.Defaults;
 
 namespace TalmeVel.SQL_Database_Management
 {

@@ -1,5 +1,3 @@
-using TalmeVel.Classes;
-using TalmeVel.Support;
 using System.Data.SqlClient;
 using Microsoft.Practices.EnterpriseLibrary.Data;
 

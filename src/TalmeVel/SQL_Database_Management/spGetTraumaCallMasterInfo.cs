@@ -1,8 +1,6 @@
-using System.Data.Entity.Core.Objects;
 using System.Data.SqlClient;
 using System.Linq;
 using System.Diagnostics;
-using ESSBase;
 
 namespace TalmeVel.SQL_Database_Management
 {

@@ -1,6 +1,4 @@
 using TalmeVel.SQL_Database_Management;
-using ESs_Foundation.Databases;
-using ESSLogging;
 using System;
 using System.Linq;
 using System.Data.SqlClient;

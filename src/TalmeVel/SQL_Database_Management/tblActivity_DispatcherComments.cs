@@ -50,7 +50,7 @@ namespace TalmeVel.SQL_Database_Management
                   {
                        case 103:
                          if (!this.CheckForUpdate(entityType, entityName, 1, 3))
-                                    this.ManageKeysAndIndices(1, 3);
+                                    this.UpdateTable(1, 3);
                                 break;
                   }
             }

@@ -176,7 +176,7 @@ namespace WELRITRO.BL.Data
             if (!placeLocation.HasValue)
             {
                 // Last fallback treats the call address itself as a coordinate string.
-                placeLocation = Mapping.ConvertLocationToLatLong(callAddress);
+                placeLocation = Mapping.LocationConverter.ConvertLocationToLatLong(callAddress);
             }
 
             if (placeLocation.HasValue)

@@ -1,5 +1,4 @@
 using System;
-using WELRITRO.SystemOnly;
 
 
 namespace WELRITRO.BL.Data

@@ -91,7 +91,7 @@ namespace WELRITRO.BL.Data
         protected override void OnRenderButtonBackground(ToolStripItemRenderEventArgs e)
         {
             // The skin is read on every paint, so a skin change shows on the next repaint.
-            if (SkinDefs.selectedSkin == SkinDefs.SkinsType.Default)
+            if (SkinDefs.selectedSkin == SKINS.STANDARD)
             {
                 base.OnRenderButtonBackground(e);
                 return;
@@ -107,7 +107,7 @@ namespace WELRITRO.BL.Data
 
         protected override void OnRenderDropDownButtonBackground(ToolStripItemRenderEventArgs e)
         {
-            if (SkinDefs.selectedSkin == SkinDefs.SkinsType.Default)
+            if (SkinDefs.selectedSkin == SKINS.STANDARD)
             {
                 base.OnRenderDropDownButtonBackground(e);
                 return;
@@ -135,7 +135,7 @@ namespace WELRITRO.BL.Data
 
         protected override void OnRenderOverflowButtonBackground(ToolStripItemRenderEventArgs e)
         {
-            if (SkinDefs.selectedSkin == SkinDefs.SkinsType.Default)
+            if (SkinDefs.selectedSkin == SKINS.STANDARD)
             {
                 base.OnRenderOverflowButtonBackground(e);
                 return;

@@ -1,4 +1,3 @@
-using WELRITROMapping;
 using Newtonsoft.Json.Linq;
 using SmartyStreets;
 using SmartyStreets.USAutocompleteApi;

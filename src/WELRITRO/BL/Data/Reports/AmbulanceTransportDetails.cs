@@ -5,13 +5,9 @@ using System.Windows.Forms;
 using System.Drawing;
 using WELRITRO.Common;
 using WELRITRO.BL.Data.SqlData;
-using WELRITRO.BL.Data.Forms.CoreObject;
-using WELRITRO.Common.RuleFramework;
 using System.Text;
-using WELRITRO.BL.Data.Forms;
 using WELRITRO.BL.Data;
 using System.Globalization;
-using WELRITRO.BL.Data.Services.WebServices;
 
 namespace WELRITRO.BL.Data.Reports {
   /// <summary>

@@ -20,6 +20,12 @@ namespace WELRITRO.BL.Data.SqlData
     public string connectionName { get; set; }
     public static int serverAccessCount { get; set; }
 
+    /// <summary>
+    /// The @format values of GetUpdateInformation: 2 returns every event in time order, any
+    /// other value groups duplicate events.
+    /// </summary>
+    public enum GET_UPDATE_FORMAT { USE_SET_OUTPUT_PARMS = 1, SET_RETURN_VALUES = 2 }
+
 
     // List of exceptions for repeated retries
     readonly List<Exception> _exceptionsEncountered = new List<Exception>(); //List of exceptions for repeated retries
@@ -118,7 +124,7 @@ namespace WELRITRO.BL.Data.SqlData
     {
       if (exception is SqlException sqlExc)
       {
-        switch (sqlExc.ErrorCode)
+        switch (sqlExc.Number)
         {
           case 64:
           case 233:

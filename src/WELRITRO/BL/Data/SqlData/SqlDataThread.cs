@@ -1,7 +1,7 @@
 using WELRITRO.BL.Data.SqlData.SQL_Data_Classes;
+using WELRITRO.BL.Data.Mapping;
 using WELRITRO.Common;
 using GMap.NET;
-using GMap.NET.WindowsForms;
 using Microsoft.Practices.EnterpriseLibrary.Data;
 using System;
 using System.Collections.Generic;
@@ -1198,7 +1198,7 @@ namespace WELRITRO.BL.Data.SqlData
 		/// resultSet carries tableName, so a DataSet that already held another table first reports
 		/// false.
 		/// </summary>
-		public bool FillDataAdapterFromStoredProcWithArguments(string select, DataSet resultSet, string tableName, object[] args)
+		public bool FillDataAdapterFromStoredProcWithArguments(string select, DataSet resultSet, string tableName, params object[] args)
 		{
 			try
 			{

@@ -130,7 +130,7 @@ namespace WELRITRO.BL.Data.Weather
 		/// </summary>
 		/// <param name="URL">complete URL path to the HTML/HTTP page</param>
 		/// <param name="proxy">proxy if needed</param>
-		static string GetWebPage(string URL, WebProxy proxy)
+		internal static string GetWebPage(string URL, WebProxy proxy)
 		{
 			var request = (HttpWebRequest)WebRequest.Create(new Uri(URL));
 			request.Method = @"GET";
