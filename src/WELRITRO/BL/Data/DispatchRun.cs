@@ -4,6 +4,7 @@ using System.Data;
 using System.Data.Common;
 using System.Text;
 using WELRITRO.Common;
+using UtilityDataFunctions = WELRITRO.Common.UtilityDataFunctions;
 using System.Linq;
 using WELRITRO.BL.Data.SqlData;
 using WelritroAzureConnector;
@@ -724,7 +725,7 @@ namespace WELRITRO.BL.Data
 			using (SqlDataThread sda = new SqlDataThread(SqlDataThread.accessParms[desiredFdNum]))
 				{
 				List<string> recipients = new List<string>();
-				for (NotificationMessageType notificationType = NotificationMessageType.BaseMessage; notificationType <= NotificationMessageType.FinalMessage; notificationType++)
+				for (NotificationMessageType notificationType = NotificationMessageType.BaseMessage; notificationType <= NotificationMessageType.FullMessage; notificationType++)
 					{
 					recipients = notification.GetRecipients(notificationType);
 					if (recipients.Count > 0)
