@@ -70,6 +70,21 @@ namespace WELRITRO.BL.Data.Reports
         }
 
         /// <summary>
+        /// Opens Excel with a new workbook, writes the header block and the table into its first
+        /// worksheet from row 1, then shows Excel to the user.
+        /// </summary>
+        public void Execute()
+        {
+            Excel.Application excelApp = new Excel.Application();
+            Excel.Worksheet excelSheet = (Excel.Worksheet)excelApp.Workbooks.Add().Worksheets[1];
+            int row = 1;
+            int col = 1;
+            PrintHeader(excelSheet, ref row, ref col);
+            PrintDataTable(excelSheet, ref row, ref col);
+            excelApp.Visible = true;
+        }
+
+        /// <summary>
         /// Drops blank lines and trailing spaces and joins the remaining lines with
         /// Environment.NewLine, e.g. "a \r\n\r\nb" becomes "a" + NewLine + "b". Input with only
         /// line breaks gives "".

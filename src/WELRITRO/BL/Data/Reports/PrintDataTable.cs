@@ -1,0 +1,253 @@
+using System;
+using System.Collections.Generic;
+using System.ComponentModel;
+using System.Data;
+using System.Drawing;
+using System.Drawing.Printing;
+using WELRITRO.Common;
+
+namespace WELRITRO.BL.Data.Reports
+{
+    /// <summary>
+    /// Prints a report's DataTable on the default printer, in landscape, as its print guide says:
+    /// on every page the document name, the dates and the filter information, "Printed by" and the
+    /// page number, then the printed columns' titles and as many rows as fit.
+    /// </summary>
+    public class PrintDataTable : IDisposable
+    {
+        /// <summary>
+        /// Print sends the report straight to the default printer, without a dialog.
+        /// </summary>
+        public enum PRINTTYPE
+        {
+            Print
+        }
+
+        private static readonly Brush HighlightBrush = new SolidBrush(Color.FromArgb(255, 255, 200));
+
+        private string dates;
+        private string documentInfo;
+        private string user;
+        private DataTable records;
+        private DataTablePrintGuide printGuide;
+        private string documentName;
+        private string documentTitle;
+        private string headerNameHighlightingIfEmpty;
+        private Font titleFont = new Font(FontFamily.GenericSansSerif, 12f, FontStyle.Bold);
+        private Font headingFont = new Font(FontFamily.GenericSansSerif, 8f, FontStyle.Bold);
+        private Font textFont = new Font(FontFamily.GenericSansSerif, 8f);
+        // The first row of each page laid out so far, for the page bounds in layoutBounds.
+        private List<int> pageStarts;
+        private Rectangle layoutBounds;
+
+        /// <summary>
+        /// documentName heads every page and documentTitle names the print job. A row whose cell in
+        /// the printed column titled headerNameHighlightingIfEmpty is empty is shaded; "" shades none.
+        /// </summary>
+        public PrintDataTable(string dates, string documentInfo, string user, DataTable records, DataTablePrintGuide printGuide, string documentName, string documentTitle, PRINTTYPE printType, string headerNameHighlightingIfEmpty)
+        {
+            this.dates = dates ?? "";
+            this.documentInfo = documentInfo ?? "";
+            this.user = user ?? "";
+            this.records = records;
+            this.printGuide = printGuide;
+            this.documentName = documentName ?? "";
+            this.documentTitle = documentTitle ?? "";
+            this.headerNameHighlightingIfEmpty = headerNameHighlightingIfEmpty ?? "";
+        }
+
+        public void Dispose()
+        {
+            titleFont.Dispose();
+            headingFont.Dispose();
+            textFont.Dispose();
+        }
+
+        /// <summary>
+        /// Prints the report. The callers do not catch, so when there is no usable printer the user
+        /// is told so in a message box.
+        /// </summary>
+        public void Execute()
+        {
+            using (PrintDocument document = new PrintDocument())
+            {
+                document.DocumentName = documentTitle;
+                document.PrintController = new StandardPrintController();
+                int page = 0;
+                document.PrintPage += (sender, e) => { e.HasMorePages = RenderPage(e.Graphics, e.MarginBounds, page++); };
+                try
+                {
+                    document.DefaultPageSettings.Landscape = true;
+                    document.Print();
+                }
+                catch (Exception ex) when (ex is InvalidPrinterException || ex is Win32Exception)
+                {
+                    TopMostMessageBox.Show("The report could not be printed:" + Environment.NewLine + ex.Message, documentTitle);
+                }
+            }
+        }
+
+        /// <summary>
+        /// Draws page pageIndex (from 0) inside bounds and returns whether more pages follow. Pages
+        /// before it are laid out first when they have not been yet.
+        /// </summary>
+        public bool RenderPage(Graphics graphics, Rectangle bounds, int pageIndex)
+        {
+            if (pageStarts == null || bounds != layoutBounds)
+            {
+                pageStarts = new List<int> { 0 };
+                layoutBounds = bounds;
+            }
+            while (pageStarts.Count <= pageIndex)
+            {
+                pageStarts.Add(LayOutPage(graphics, bounds, pageStarts.Count - 1, false));
+            }
+            int nextRow = LayOutPage(graphics, bounds, pageIndex, true);
+            if (pageStarts.Count == pageIndex + 1)
+            {
+                pageStarts.Add(nextRow);
+            }
+            return nextRow < records.Rows.Count;
+        }
+
+        /// <summary>
+        /// Lays out one page, drawing it only when draw is set, and returns the first row of the next
+        /// page. A page always takes at least one row, so a row taller than a page is cut off.
+        /// </summary>
+        private int LayOutPage(Graphics g, Rectangle bounds, int pageIndex, bool draw)
+        {
+            float lineHeight = textFont.GetHeight(g);
+            float y = bounds.Top;
+            y += DrawText(g, documentName, titleFont, bounds.Left, y, bounds.Width, StringAlignment.Near, draw);
+            float infoWidth = bounds.Width * 0.7f;
+            float infoHeight = DrawText(g, (dates + "\n" + documentInfo.Replace("\r\n", "\n")).Trim(), textFont, bounds.Left, y, infoWidth, StringAlignment.Near, draw);
+            DrawText(g, "Printed by: " + user + "\nPage " + (pageIndex + 1), textFont, bounds.Left + infoWidth, y, bounds.Width - infoWidth, StringAlignment.Far, draw);
+            y += Math.Max(infoHeight, 2 * lineHeight) + lineHeight;
+
+            // The printed columns share the page width in proportion to the widths they ask for.
+            int count = printGuide.columns;
+            int[] index = new int[count];
+            float[] width = new float[count];
+            float total = 0;
+            int highlightColumn = -1;
+            string[] titles = new string[count];
+            for (int i = 0; i < count; i++)
+            {
+                index[i] = printGuide.GetListIndexOfPrintableColumnNumber(i);
+                width[i] = printGuide.RequestedWidth(index[i], bounds.Width);
+                total += width[i];
+                titles[i] = printGuide.titles[index[i]];
+                if (headerNameHighlightingIfEmpty.Length > 0 && string.Equals(titles[i], headerNameHighlightingIfEmpty, StringComparison.OrdinalIgnoreCase))
+                {
+                    highlightColumn = i;
+                }
+            }
+            for (int i = 0; i < count; i++)
+            {
+                width[i] *= bounds.Width / total;
+            }
+
+            float titleHeight = RowHeight(g, titles, headingFont, width);
+            DrawRow(g, titles, headingFont, bounds.Left, y, width, index, titleHeight, null, draw);
+            y += titleHeight;
+            if (draw)
+            {
+                g.DrawLine(Pens.Black, bounds.Left, y, bounds.Right, y);
+            }
+            y += lineHeight / 4;
+
+            int row = pageStarts[pageIndex];
+            for (bool first = true; row < records.Rows.Count; row++, first = false)
+            {
+                string[] cells = new string[count];
+                for (int i = 0; i < count; i++)
+                {
+                    cells[i] = CellText(records.Rows[row], index[i]);
+                }
+                float height = RowHeight(g, cells, textFont, width);
+                if (!first && y + height > bounds.Bottom)
+                {
+                    break;
+                }
+                Brush background = highlightColumn >= 0 && cells[highlightColumn].Length == 0 ? HighlightBrush : null;
+                DrawRow(g, cells, textFont, bounds.Left, y, width, index, Math.Max(0, Math.Min(height, bounds.Bottom - y)), background, draw);
+                y += height + lineHeight / 4;
+            }
+            return row;
+        }
+
+        private float DrawText(Graphics g, string text, Font font, float left, float top, float width, StringAlignment alignment, bool draw)
+        {
+            if (text.Length == 0)
+            {
+                return 0;
+            }
+            using (StringFormat format = new StringFormat { Alignment = alignment })
+            {
+                SizeF size = g.MeasureString(text, font, (int)width, format);
+                if (draw)
+                {
+                    g.DrawString(text, font, Brushes.Black, new RectangleF(left, top, width, size.Height), format);
+                }
+                return size.Height;
+            }
+        }
+
+        private float RowHeight(Graphics g, string[] cells, Font font, float[] width)
+        {
+            float height = font.GetHeight(g);
+            for (int i = 0; i < cells.Length; i++)
+            {
+                height = Math.Max(height, g.MeasureString(cells[i], font, Math.Max(1, (int)width[i])).Height);
+            }
+            return height;
+        }
+
+        private void DrawRow(Graphics g, string[] cells, Font font, float left, float top, float[] width, int[] index, float height, Brush background, bool draw)
+        {
+            if (!draw)
+            {
+                return;
+            }
+            float x = left;
+            for (int i = 0; i < cells.Length; i++)
+            {
+                if (background != null)
+                {
+                    g.FillRectangle(background, x, top, width[i], height);
+                }
+                using (StringFormat format = new StringFormat { Alignment = printGuide.IsRightAligned(index[i]) ? StringAlignment.Far : StringAlignment.Near })
+                {
+                    g.DrawString(cells[i], font, Brushes.Black, new RectangleF(x, top, width[i], height), format);
+                }
+                x += width[i];
+            }
+        }
+
+        /// <summary>
+        /// The text of the cell in DataTable column listIndex, written as the guide's type says; the
+        /// carriage returns that separate packed values start new lines.
+        /// </summary>
+        private string CellText(DataRow row, int listIndex)
+        {
+            if (listIndex >= row.Table.Columns.Count || row[listIndex] is DBNull)
+            {
+                return "";
+            }
+            object value = row[listIndex];
+            switch (printGuide.types[listIndex])
+            {
+                case "DateTime":
+                    return value is DateTime ? ((DateTime)value).ToString(printGuide.formatStrings[listIndex]) : value.ToString();
+                case "YesBlank":
+                    return true.Equals(value) ? "Yes" : "";
+                case "YesNo":
+                    return true.Equals(value) ? "Yes" : "No";
+                case "OnOff":
+                    return true.Equals(value) ? "On" : "Off";
+                default:
+                    return value.ToString().Trim().Replace("\r\n", "\n").Replace('\r', '\n');
+            }
+        }
+    }
+}
