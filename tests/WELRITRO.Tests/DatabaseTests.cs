@@ -1,0 +1,80 @@
+using System.Collections.Generic;
+using System.Data;
+using System.Linq;
+using TalmeVel;
+using WELRITRO.BL.Data;
+using WELRITRO.BL.Data.SqlData;
+using Xunit;
+using Xunit.Abstractions;
+
+namespace WELRITRO.Tests
+{
+	[Collection("Installed database")]
+	public class DatabaseTests
+	{
+		private readonly InstalledDatabase db;
+		private readonly ITestOutputHelper output;
+
+		public DatabaseTests(InstalledDatabase db, ITestOutputHelper output)
+		{
+			this.db = db;
+			this.output = output;
+		}
+
+		[Fact]
+		public void InstallerBuildsTheSchemaAndASecondRunChangesNothing()
+		{
+			// Every failed statement of a step is logged to ActivityLogs by the step itself.
+			int failed = (int)db.Scalar("select count(*) from ActivityLogs");
+			output.WriteLine("installer statements that failed: " + failed);
+
+			Assert.True((int)db.Scalar("select count(*) from INFORMATION_SCHEMA.TABLES") >= 61);
+			// 214 procedure and 2 function installers; GetReactInfoForEvent's only records its version.
+			Assert.Equal(215, (int)db.Scalar("select count(*) from INFORMATION_SCHEMA.ROUTINES"));
+			Assert.Equal(66, (int)db.Scalar("select top 1 minorVersion from ESSDispatchUpdates where EntityType like 'Table' and EntityName like 'SiteParameters' order by minorVersion desc"));
+			Assert.Equal(56, (int)db.Scalar("select count(*) from InData_StatesTerritories"));
+			Assert.Equal(db.Version, db.Scalar("select ParmValue from SiteParameters where ParmName like 'LatestSoftwareVersion'"));
+			Assert.StartsWith("WELRITRO Dispatch update", db.FirstRun.updatePerformed);
+
+			int versionRows = (int)db.Scalar("select count(*) from ESSDispatchUpdates");
+			SqlUpdaterThreadData second = db.RunInstaller();
+			Assert.Equal("", second.updatePerformed);
+			Assert.False(second.runningOldSoftware);
+			Assert.Equal(versionRows, (int)db.Scalar("select count(*) from ESSDispatchUpdates"));
+		}
+
+		[Fact]
+		public void GetStatesAnswersFromTheRowsTheInstallerLoaded()
+		{
+			ServerAccess sa = new ServerAccess(db.DataSource, InstalledDatabase.Catalog, InstalledDatabase.User, "");
+			sa.SetUpFactory();
+			using (SqlDataThread sqlData = new SqlDataThread(sa))
+			{
+				DataTable states = sqlData.GetStates().Tables[0];
+				Assert.Equal(56, states.Rows.Count);
+				Assert.Contains(states.AsEnumerable(), r => r["Code"].ToString().Trim() == "MD" && (string)r["Description"] == "Maryland");
+			}
+		}
+
+		[Fact]
+		public void StartAfterTheUpdaterConnectsEachDepartmentAndReadsItsSettings()
+		{
+			try
+			{
+				Program.StartServices(new List<SqlUpdaterThreadData> { db.FirstRun });
+
+				Assert.Single(SqlDataThread.accessParms);
+				Assert.Equal("smtp.gmail.com", Emailer.EmailHost);
+				Assert.Equal(587, Emailer.EmailPort);
+				Assert.Equal(EmailerReturnReasons.EXCEPTION_UNRECOVERABLE, Emailer.ResponseSMTP1);
+				Assert.Equal("[xxFD]", SiteParameters.GetFDAcronym(0));
+				Assert.Equal(new[] { "fallback" }, SiteParameters.GetSiteParameterValue(0, "NoSuchParameter", "fallback"));
+			}
+			finally
+			{
+				Program.StopServices();
+				SqlDataThread.accessParms.Clear();
+			}
+		}
+	}
+}
