@@ -76,5 +76,24 @@ namespace WELRITRO.Tests
 				SqlDataThread.accessParms.Clear();
 			}
 		}
+
+		[Fact]
+		public void NotificationMapLinkFallsBackToCoordinatesWrittenAsTheCallAddress()
+		{
+			ServerAccess sa = new ServerAccess(db.DataSource, InstalledDatabase.Catalog, InstalledDatabase.User, "");
+			sa.SetUpFactory();
+			SqlDataThread.accessParms.Add(sa);
+			try
+			{
+				// No position is stored for it and the geocoder finds none, so the address itself is read as coordinates.
+				IncidentNotificationMessage message = new IncidentNotificationMessage(false);
+				message.DetermineMapText("N39.2946 W76.6252", "Baltimore", "MD", "21201");
+				Assert.Contains("maps.google.com/maps?q=N39.2946+W76.6252", message.GetFullBody());
+			}
+			finally
+			{
+				SqlDataThread.accessParms.Clear();
+			}
+		}
 	}
 }
