@@ -44,6 +44,24 @@ namespace WELRITRO.Tests
 		}
 
 		[Fact]
+		public void ADatabaseNewerThanTheProgramIsLeftAsItIs()
+		{
+			db.Scalar("update SiteParameters set ParmValue = @p0 where ParmName like 'LatestSoftwareVersion'", "99.0.0");
+			try
+			{
+				int versionRows = (int)db.Scalar("select count(*) from ESSDispatchUpdates");
+				SqlUpdaterThreadData run = db.RunInstaller();
+				Assert.True(run.runningOldSoftware);
+				Assert.Equal("", run.updatePerformed);
+				Assert.Equal(versionRows, (int)db.Scalar("select count(*) from ESSDispatchUpdates"));
+			}
+			finally
+			{
+				db.Scalar("update SiteParameters set ParmValue = @p0 where ParmName like 'LatestSoftwareVersion'", db.Version);
+			}
+		}
+
+		[Fact]
 		public void GetStatesAnswersFromTheRowsTheInstallerLoaded()
 		{
 			ServerAccess sa = new ServerAccess(db.DataSource, InstalledDatabase.Catalog, InstalledDatabase.User, "");

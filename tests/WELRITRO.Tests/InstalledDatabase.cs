@@ -58,11 +58,16 @@ namespace WELRITRO.Tests
 			return db;
 		}
 
-		public object Scalar(string sql)
+		/// <summary>
+		/// The first value sql returns; values are bound to @p0, @p1 and so on.
+		/// </summary>
+		public object Scalar(string sql, params object[] values)
 		{
 			using (SqlConnection conn = new SqlConnection(ConnectionString))
 			using (SqlCommand cmd = new SqlCommand(sql, conn))
 			{
+				for (int i = 0; i < values.Length; i++)
+					cmd.Parameters.AddWithValue("@p" + i, values[i]);
 				conn.Open();
 				return cmd.ExecuteScalar();
 			}
