@@ -3,6 +3,7 @@ using System.Data;
 using System.Linq;
 using TalmeVel;
 using WELRITRO.BL.Data;
+using WELRITRO.BL.Data.Reports;
 using WELRITRO.BL.Data.SqlData;
 using Xunit;
 using Xunit.Abstractions;
@@ -107,6 +108,27 @@ namespace WELRITRO.Tests
 				IncidentNotificationMessage message = new IncidentNotificationMessage(false);
 				message.DetermineMapText("N39.2946 W76.6252", "Baltimore", "MD", "21201");
 				Assert.Contains("maps.google.com/maps?q=N39.2946+W76.6252", message.GetFullBody());
+			}
+			finally
+			{
+				SqlDataThread.accessParms.Clear();
+			}
+		}
+
+		[Fact]
+		public void ReportLoadsItsColumnsFromTheDepartmentByPosition()
+		{
+			ServerAccess sa = new ServerAccess(db.DataSource, InstalledDatabase.Catalog, InstalledDatabase.User, "");
+			sa.SetUpFactory();
+			SqlDataThread.accessParms.Add(sa);
+			try
+			{
+				AmbulanceTransportDetails report = new AmbulanceTransportDetails();
+				report.fdNum = 0;
+				report.SetDateInfo(new System.DateTime(2024, 1, 1), new System.DateTime(2024, 12, 31));
+				report.LoadData();
+				Assert.Equal("Run Number", report.reportDataTable.Columns["RunNumber"].Caption);
+				Assert.Empty(report.reportDataTable.Rows);
 			}
 			finally
 			{
