@@ -60,24 +60,24 @@ namespace WELRITRO
 			}
 		}
 
+		/// <summary>
+		/// Every line goes through this window's message queue, so lines show in the order they
+		/// were raised, whichever thread raised them.
+		/// </summary>
 		private void AddLine(string line)
 		{
-			if (IsDisposed)
-				return;
-			if (InvokeRequired)
+			try
 			{
-				try
+				BeginInvoke(new Action(() =>
 				{
-					BeginInvoke(new Action<string>(AddLine), line);
-				}
-				catch (InvalidOperationException)
-				{
-					// closed meanwhile
-				}
-				return;
+					lbProgress.Items.Add(line);
+					lbProgress.TopIndex = lbProgress.Items.Count - 1;
+				}));
 			}
-			lbProgress.Items.Add(line);
-			lbProgress.TopIndex = lbProgress.Items.Count - 1;
+			catch (InvalidOperationException)
+			{
+				// The window was closed meanwhile.
+			}
 		}
 	}
 }
