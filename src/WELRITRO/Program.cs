@@ -26,12 +26,13 @@ namespace WELRITRO
 			List<SqlUpdaterThreadData> databases = ReadDepartmentDatabases();
 			using (SplashScreen splash = new SplashScreen())
 			{
+				// The licence check ends the program with Application.Exit(), which closes this window.
+				bool programEnded = false;
+				splash.FormClosed += (sender, e) => programEnded = true;
 				splash.Show();
 				SQLUpdater.PrepStaticItems(false);
 				new SQLUpdater(databases).ExecuteUpdater();
-
-				// The licence check ends the program with Application.Exit(), which closes this window.
-				if (splash.IsDisposed)
+				if (programEnded)
 					return;
 
 				StartServices(databases);
@@ -45,7 +46,7 @@ namespace WELRITRO
 		/// The department databases from the program's settings, one connection string each; the
 		/// first is the primary.
 		/// </summary>
-		public static List<SqlUpdaterThreadData> ReadDepartmentDatabases()
+		private static List<SqlUpdaterThreadData> ReadDepartmentDatabases()
 		{
 			Version version = Assembly.GetExecutingAssembly().GetName().Version;
 			List<SqlUpdaterThreadData> databases = new List<SqlUpdaterThreadData>();

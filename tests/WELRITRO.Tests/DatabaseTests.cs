@@ -28,6 +28,7 @@ namespace WELRITRO.Tests
 			// Every failed statement of a step is logged to ActivityLogs by the step itself.
 			int failed = (int)db.Scalar("select count(*) from ActivityLogs");
 			output.WriteLine("installer statements that failed: " + failed);
+			Assert.Equal(0, failed);
 
 			Assert.True((int)db.Scalar("select count(*) from INFORMATION_SCHEMA.TABLES") >= 61);
 			// 214 procedure and 2 function installers; GetReactInfoForEvent's only records its version.
@@ -42,18 +43,14 @@ namespace WELRITRO.Tests
 			Assert.Equal("", second.updatePerformed);
 			Assert.False(second.runningOldSoftware);
 			Assert.Equal(versionRows, (int)db.Scalar("select count(*) from ESSDispatchUpdates"));
-		}
 
-		[Fact]
-		public void ADatabaseNewerThanTheProgramIsLeftAsItIs()
-		{
+			// A database a newer program has updated is left as it is, and this program is marked as older.
 			db.Scalar("update SiteParameters set ParmValue = @p0 where ParmName like 'LatestSoftwareVersion'", "99.0.0");
 			try
 			{
-				int versionRows = (int)db.Scalar("select count(*) from ESSDispatchUpdates");
-				SqlUpdaterThreadData run = db.RunInstaller();
-				Assert.True(run.runningOldSoftware);
-				Assert.Equal("", run.updatePerformed);
+				SqlUpdaterThreadData newer = db.RunInstaller();
+				Assert.True(newer.runningOldSoftware);
+				Assert.Equal("", newer.updatePerformed);
 				Assert.Equal(versionRows, (int)db.Scalar("select count(*) from ESSDispatchUpdates"));
 			}
 			finally

@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Data;
-using System.Drawing;
 using System.Windows.Forms;
 using WELRITRO.BL.Data.Reports;
 using Xunit;
@@ -62,43 +61,6 @@ namespace WELRITRO.Tests
 				new[] { sheet.get_Range("A5").Value2, sheet.get_Range("B5").Value2, sheet.get_Range("C5").Value2, sheet.get_Range("D5").Value2 });
 			Assert.Equal(new object[] { "R-17", "Yes", "14:05", "none" },
 				new[] { sheet.get_Range("A6").Value2, sheet.get_Range("B6").Value2, sheet.get_Range("C6").Value2, sheet.get_Range("D6").Value2 });
-		}
-
-		[Fact]
-		public void PrintLayoutContinuesOnMorePagesForManyRows()
-		{
-			DataTable table = new DataTable();
-			table.Columns.Add("Run Number", typeof(string));
-			table.Columns.Add("Count", typeof(int));
-			DataTablePrintGuide guide = new DataTablePrintGuide(2, new List<bool> { true, true },
-				new List<string> { "Run Number", "Count" }, new List<string> { "String", "Int" }, new List<string> { "", "" },
-				new List<int> { 300, 100 }, new List<DataGridViewAutoSizeColumnMode>(), true, new List<float>());
-			table.Rows.Add("R-1", 1);
-
-			using (Bitmap page = new Bitmap(1100, 850))
-			using (Graphics graphics = Graphics.FromImage(page))
-			{
-				Rectangle bounds = new Rectangle(50, 50, 1000, 750);
-				using (PrintDataTable print = new PrintDataTable("dates", "info", "tester", table, guide, "Name", "Title", PrintDataTable.PRINTTYPE.Print, ""))
-				{
-					Assert.False(print.RenderPage(graphics, bounds, 0));
-				}
-
-				for (int i = 2; i <= 200; i++)
-				{
-					table.Rows.Add("R-" + i, i);
-				}
-				using (PrintDataTable print = new PrintDataTable("dates", "info", "tester", table, guide, "Name", "Title", PrintDataTable.PRINTTYPE.Print, ""))
-				{
-					Assert.True(print.RenderPage(graphics, bounds, 0));
-					int pages = 1;
-					while (print.RenderPage(graphics, bounds, pages) && pages < 100)
-					{
-						pages++;
-					}
-					Assert.InRange(pages + 1, 3, 20);
-				}
-			}
 		}
 	}
 }

@@ -7,8 +7,8 @@ namespace WELRITRO.Common
 	/// One run's data as read back from the database (a row of GetEventInformation). The fields
 	/// are filled from the row with the same columns and defaults DispatchRun uses when it loads
 	/// a run: text defaults to "", except the call type, which defaults to "Med"; times default to
-	/// DateTime.MinValue, except the call time, which defaults to now; flags default to false and
-	/// the paging method to Manual.
+	/// DateTime.MinValue, except the call time, which defaults to now; flags default to false, but
+	/// the paging method and the closed flag are read as they are.
 	/// </summary>
 	public class DispatchRunUpdateEventArgs : EventArgs
 	{
@@ -124,11 +124,8 @@ namespace WELRITRO.Common
 			radioOperator = TestObjects.TestStringData(row["radioOperator"], "");
 			recvdBy = TestObjects.TestStringData(row["recvdBy"], "");
 
-			// PageMethod is an int column; a NULL reads as Manual, the column's default 0.
-			PageMethod = MessageSendType.Manual;
-			if (row["PageMethod"] != DBNull.Value)
-				PageMethod = (MessageSendType)Convert.ToInt32(row["PageMethod"]);
-			IncidentClosed = TestObjects.TestBoolData(row["IncidentClosed"], false);
+			PageMethod = (MessageSendType)row["PageMethod"];
+			IncidentClosed = (bool)row["IncidentClosed"];
 			Disposition = TestObjects.TestStringData(row["Disposition"], "");
 			agencyRunNumber = TestObjects.TestStringData(row["agencyRunNumber"], "");
 

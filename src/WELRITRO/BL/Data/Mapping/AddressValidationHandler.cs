@@ -1,20 +1,15 @@
-using GMap.NET;
-using GMap.NET.MapProviders;
-
 namespace WELRITRO.BL.Data.Mapping
 {
     /// <summary>
-    /// The second validation of an entered address, by the geocoder alone: the address as entered
-    /// is the candidate when the geocoder finds a point for it. Returns null otherwise, as the
-    /// autocomplete handler's ValidateAddress does.
+    /// The second validation of an entered address: the address as entered is the candidate when
+    /// it names a street, for the caller to geocode. Returns null otherwise, as the autocomplete
+    /// handler's ValidateAddress does.
     /// </summary>
     public class AddressValidationHandler
     {
         public AddressValidatedEventArgs ValidateAddress(AddressValidateEventArgs e)
         {
-            GeoCoderStatusCode status = GeoCoderStatusCode.Unknow;
-            PointLatLng? point = GMapProviders.GoogleMap.GetPoint(e.fullAddress, out status);
-            if (status != GeoCoderStatusCode.G_GEO_SUCCESS || !point.HasValue)
+            if (string.IsNullOrWhiteSpace(e.street))
                 return null;
 
             return new AddressValidatedEventArgs()
@@ -22,9 +17,7 @@ namespace WELRITRO.BL.Data.Mapping
                 input = e.fullAddress,
                 line1 = e.street,
                 city = e.city,
-                state = e.state,
-                googleLatitude = point.Value.Lat,
-                googleLongitude = point.Value.Lng
+                state = e.state
             };
         }
     }

@@ -189,7 +189,7 @@ namespace WELRITRO.BL.Data.Reports
             }
         }
 
-        private List<string> PrepareCellStrings(DataRow dr)
+        internal List<string> PrepareCellStrings(DataRow dr)
         {
             bool bValue = false;
             List<string> oList = new List<string>();

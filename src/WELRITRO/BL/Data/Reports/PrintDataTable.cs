@@ -1,10 +1,8 @@
 using System;
 using System.Collections.Generic;
-using System.ComponentModel;
 using System.Data;
 using System.Drawing;
 using System.Drawing.Printing;
-using WELRITRO.Common;
 
 namespace WELRITRO.BL.Data.Reports
 {
@@ -23,8 +21,6 @@ namespace WELRITRO.BL.Data.Reports
             Print
         }
 
-        private static readonly Brush HighlightBrush = new SolidBrush(Color.FromArgb(255, 255, 200));
-
         private string dates;
         private string documentInfo;
         private string user;
@@ -32,7 +28,7 @@ namespace WELRITRO.BL.Data.Reports
         private DataTablePrintGuide printGuide;
         private string documentName;
         private string documentTitle;
-        private string headerNameHighlightingIfEmpty;
+        private DataToExcel cellText;
         private Font titleFont = new Font(FontFamily.GenericSansSerif, 12f, FontStyle.Bold);
         private Font headingFont = new Font(FontFamily.GenericSansSerif, 8f, FontStyle.Bold);
         private Font textFont = new Font(FontFamily.GenericSansSerif, 8f);
@@ -41,8 +37,8 @@ namespace WELRITRO.BL.Data.Reports
         private Rectangle layoutBounds;
 
         /// <summary>
-        /// documentName heads every page and documentTitle names the print job. A row whose cell in
-        /// the printed column titled headerNameHighlightingIfEmpty is empty is shaded; "" shades none.
+        /// documentName heads every page and documentTitle names the print job. The cells are written
+        /// as the Excel export writes them.
         /// </summary>
         public PrintDataTable(string dates, string documentInfo, string user, DataTable records, DataTablePrintGuide printGuide, string documentName, string documentTitle, PRINTTYPE printType, string headerNameHighlightingIfEmpty)
         {
@@ -53,7 +49,7 @@ namespace WELRITRO.BL.Data.Reports
             this.printGuide = printGuide;
             this.documentName = documentName ?? "";
             this.documentTitle = documentTitle ?? "";
-            this.headerNameHighlightingIfEmpty = headerNameHighlightingIfEmpty ?? "";
+            cellText = new DataToExcel(dates, documentInfo, user, records, printGuide, documentName, documentTitle);
         }
 
         public void Dispose()
@@ -61,11 +57,11 @@ namespace WELRITRO.BL.Data.Reports
             titleFont.Dispose();
             headingFont.Dispose();
             textFont.Dispose();
+            cellText.Dispose();
         }
 
         /// <summary>
-        /// Prints the report. The callers do not catch, so when there is no usable printer the user
-        /// is told so in a message box.
+        /// Prints the report.
         /// </summary>
         public void Execute()
         {
@@ -75,15 +71,8 @@ namespace WELRITRO.BL.Data.Reports
                 document.PrintController = new StandardPrintController();
                 int page = 0;
                 document.PrintPage += (sender, e) => { e.HasMorePages = RenderPage(e.Graphics, e.MarginBounds, page++); };
-                try
-                {
-                    document.DefaultPageSettings.Landscape = true;
-                    document.Print();
-                }
-                catch (Exception ex) when (ex is InvalidPrinterException || ex is Win32Exception)
-                {
-                    TopMostMessageBox.Show("The report could not be printed:" + Environment.NewLine + ex.Message, documentTitle);
-                }
+                document.DefaultPageSettings.Landscape = true;
+                document.Print();
             }
         }
 
@@ -91,7 +80,7 @@ namespace WELRITRO.BL.Data.Reports
         /// Draws page pageIndex (from 0) inside bounds and returns whether more pages follow. Pages
         /// before it are laid out first when they have not been yet.
         /// </summary>
-        public bool RenderPage(Graphics graphics, Rectangle bounds, int pageIndex)
+        private bool RenderPage(Graphics graphics, Rectangle bounds, int pageIndex)
         {
             if (pageStarts == null || bounds != layoutBounds)
             {
@@ -129,7 +118,6 @@ namespace WELRITRO.BL.Data.Reports
             int[] index = new int[count];
             float[] width = new float[count];
             float total = 0;
-            int highlightColumn = -1;
             string[] titles = new string[count];
             for (int i = 0; i < count; i++)
             {
@@ -137,10 +125,6 @@ namespace WELRITRO.BL.Data.Reports
                 width[i] = printGuide.RequestedWidth(index[i], bounds.Width);
                 total += width[i];
                 titles[i] = printGuide.titles[index[i]];
-                if (headerNameHighlightingIfEmpty.Length > 0 && string.Equals(titles[i], headerNameHighlightingIfEmpty, StringComparison.OrdinalIgnoreCase))
-                {
-                    highlightColumn = i;
-                }
             }
             for (int i = 0; i < count; i++)
             {
@@ -148,7 +132,7 @@ namespace WELRITRO.BL.Data.Reports
             }
 
             float titleHeight = RowHeight(g, titles, headingFont, width);
-            DrawRow(g, titles, headingFont, bounds.Left, y, width, index, titleHeight, null, draw);
+            DrawRow(g, titles, headingFont, bounds.Left, y, width, index, titleHeight, draw);
             y += titleHeight;
             if (draw)
             {
@@ -159,18 +143,13 @@ namespace WELRITRO.BL.Data.Reports
             int row = pageStarts[pageIndex];
             for (bool first = true; row < records.Rows.Count; row++, first = false)
             {
-                string[] cells = new string[count];
-                for (int i = 0; i < count; i++)
-                {
-                    cells[i] = CellText(records.Rows[row], index[i]);
-                }
+                string[] cells = cellText.PrepareCellStrings(records.Rows[row]).ToArray();
                 float height = RowHeight(g, cells, textFont, width);
                 if (!first && y + height > bounds.Bottom)
                 {
                     break;
                 }
-                Brush background = highlightColumn >= 0 && cells[highlightColumn].Length == 0 ? HighlightBrush : null;
-                DrawRow(g, cells, textFont, bounds.Left, y, width, index, Math.Max(0, Math.Min(height, bounds.Bottom - y)), background, draw);
+                DrawRow(g, cells, textFont, bounds.Left, y, width, index, Math.Max(0, Math.Min(height, bounds.Bottom - y)), draw);
                 y += height + lineHeight / 4;
             }
             return row;
@@ -203,7 +182,7 @@ namespace WELRITRO.BL.Data.Reports
             return height;
         }
 
-        private void DrawRow(Graphics g, string[] cells, Font font, float left, float top, float[] width, int[] index, float height, Brush background, bool draw)
+        private void DrawRow(Graphics g, string[] cells, Font font, float left, float top, float[] width, int[] index, float height, bool draw)
         {
             if (!draw)
             {
@@ -212,41 +191,11 @@ namespace WELRITRO.BL.Data.Reports
             float x = left;
             for (int i = 0; i < cells.Length; i++)
             {
-                if (background != null)
-                {
-                    g.FillRectangle(background, x, top, width[i], height);
-                }
                 using (StringFormat format = new StringFormat { Alignment = printGuide.IsRightAligned(index[i]) ? StringAlignment.Far : StringAlignment.Near })
                 {
                     g.DrawString(cells[i], font, Brushes.Black, new RectangleF(x, top, width[i], height), format);
                 }
                 x += width[i];
-            }
-        }
-
-        /// <summary>
-        /// The text of the cell in DataTable column listIndex, written as the guide's type says; the
-        /// carriage returns that separate packed values start new lines.
-        /// </summary>
-        private string CellText(DataRow row, int listIndex)
-        {
-            if (listIndex >= row.Table.Columns.Count || row[listIndex] is DBNull)
-            {
-                return "";
-            }
-            object value = row[listIndex];
-            switch (printGuide.types[listIndex])
-            {
-                case "DateTime":
-                    return value is DateTime ? ((DateTime)value).ToString(printGuide.formatStrings[listIndex]) : value.ToString();
-                case "YesBlank":
-                    return true.Equals(value) ? "Yes" : "";
-                case "YesNo":
-                    return true.Equals(value) ? "Yes" : "No";
-                case "OnOff":
-                    return true.Equals(value) ? "On" : "Off";
-                default:
-                    return value.ToString().Trim().Replace("\r\n", "\n").Replace('\r', '\n');
             }
         }
     }
