@@ -32,13 +32,11 @@ namespace Microsoft.Office.Interop.Excel
 		{
 		}
 
-		public int Count { get { return books.Count; } }
-
 		/// <summary>The workbook at a 1-based index.</summary>
 		public Workbook this[object index] { get { return books[Range.ToInt(index) - 1]; } }
 
-		/// <summary>A new workbook with one empty worksheet, "Sheet1". A template is not supported.</summary>
-		public Workbook Add(object template = null)
+		/// <summary>A new workbook with one empty worksheet.</summary>
+		public Workbook Add()
 		{
 			Workbook book = new Workbook();
 			books.Add(book);
@@ -51,45 +49,21 @@ namespace Microsoft.Office.Interop.Excel
 		internal Workbook()
 		{
 			Worksheets = new Sheets();
-			ActiveSheet = Worksheets.Add("Sheet1");
 		}
 
 		public Sheets Worksheets { get; private set; }
-		public Worksheet ActiveSheet { get; private set; }
 	}
 
 	public class Sheets
 	{
-		readonly List<Worksheet> sheets = new List<Worksheet>();
+		readonly List<Worksheet> sheets = new List<Worksheet> { new Worksheet() };
 
 		internal Sheets()
 		{
 		}
 
-		public int Count { get { return sheets.Count; } }
-
-		/// <summary>The worksheet at a 1-based index, or the one with the given name.</summary>
-		public Worksheet this[object index]
-		{
-			get
-			{
-				string name = index as string;
-				if (name != null)
-				{
-					Worksheet found = sheets.Find(s => string.Equals(s.Name, name, StringComparison.OrdinalIgnoreCase));
-					if (found == null) throw new ArgumentException("No worksheet named " + name, "index");
-					return found;
-				}
-				return sheets[Range.ToInt(index) - 1];
-			}
-		}
-
-		internal Worksheet Add(string name)
-		{
-			Worksheet sheet = new Worksheet(name);
-			sheets.Add(sheet);
-			return sheet;
-		}
+		/// <summary>The worksheet at a 1-based index.</summary>
+		public Worksheet this[object index] { get { return sheets[Range.ToInt(index) - 1]; } }
 	}
 
 	public class Worksheet
@@ -102,27 +76,25 @@ namespace Microsoft.Office.Interop.Excel
 		// What was set on the whole sheet (through Cells); a cell without its own setting shows it.
 		readonly Cell sheetWide = new Cell();
 
-		internal Worksheet(string name)
+		internal Worksheet()
 		{
-			Name = name;
 			Cells = new Range(this, 1, 1, MaxRows, MaxColumns);
 		}
-
-		public string Name { get; set; }
 
 		/// <summary>The whole sheet. Cells[row, column] is the one-cell Range there; Cells[row, column] = value writes it.</summary>
 		public Range Cells { get; private set; }
 
 		/// <summary>
-		/// Range[cell1, cell2] is the rectangle from cell1 to cell2, each a Range (e.g. Cells[r, c]) or an
-		/// address such as "B2"; Range["A1:C3"] also works. The same object as Cells: its indexer picks a
-		/// rectangle when given Ranges or addresses and a single cell when given row and column numbers.
+		/// Range[cell1, cell2] is the rectangle from cell1 to cell2, each a Range (e.g. Cells[r, c]). The
+		/// same object as Cells: its indexer picks a rectangle when given Ranges and a single cell when
+		/// given row and column numbers.
 		/// </summary>
 		public Range Range { get { return Cells; } }
 
-		public Range get_Range(object cell1, object cell2 = null)
+		/// <summary>The one cell at an address such as "B2".</summary>
+		public Range get_Range(object cell1)
 		{
-			return Cells.Resolve(cell1, cell2);
+			return Cells.Resolve(cell1, null);
 		}
 
 		internal Cell Find(int row, int column)
@@ -173,8 +145,8 @@ namespace Microsoft.Office.Interop.Excel
 	public class Range
 	{
 		readonly Worksheet sheet;
-		readonly int lastRow;
-		readonly int lastColumn;
+		// The first and last row and column (1-based).
+		readonly int row, column, lastRow, lastColumn;
 
 		internal Range(Worksheet sheet, int row, int column, int lastRow, int lastColumn)
 		{
@@ -183,19 +155,13 @@ namespace Microsoft.Office.Interop.Excel
 				throw new ArgumentOutOfRangeException("row", "The range lies outside the worksheet.");
 			}
 			this.sheet = sheet;
-			Row = row;
-			Column = column;
+			this.row = row;
+			this.column = column;
 			this.lastRow = lastRow;
 			this.lastColumn = lastColumn;
 			Interior = new Interior(this);
 			Font = new Font(this);
 		}
-
-		public Worksheet Worksheet { get { return sheet; } }
-
-		/// <summary>The first row and column (1-based).</summary>
-		public int Row { get; private set; }
-		public int Column { get; private set; }
 
 		public Interior Interior { get; private set; }
 		public Font Font { get; private set; }
@@ -203,23 +169,15 @@ namespace Microsoft.Office.Interop.Excel
 		/// <summary>The first cell's value; setting it writes every cell of the range.</summary>
 		public object Value2
 		{
-			get { return sheet.Read(Row, Column, c => c.Value); }
+			get { return Read(c => c.Value); }
 			set { Apply(c => c.Value = value); }
 		}
 
-		public object Value
-		{
-			get { return Value2; }
-			set { Value2 = value; }
-		}
-
 		/// <summary>
-		/// [row, column] (numbers counted from this range's first cell; the column may also be letters
-		/// such as "C") is that one cell. [cell1, cell2] with Ranges or addresses ("B2", "A1:C3") is the
-		/// rectangle they span. [n] alone is the n-th cell, counted along the rows. Setting writes the
-		/// value into every cell addressed.
+		/// [row, column] (numbers counted from this range's first cell) is that one cell. [cell1, cell2]
+		/// with Ranges is the rectangle they span. Setting writes the value into every cell addressed.
 		/// </summary>
-		public dynamic this[object rowIndex, object columnIndex = null]
+		public dynamic this[object rowIndex, object columnIndex]
 		{
 			get { return Resolve(rowIndex, columnIndex); }
 			set
@@ -231,49 +189,36 @@ namespace Microsoft.Office.Interop.Excel
 
 		internal Range Resolve(object first, object second)
 		{
-			if (IsNumber(first))
+			if (first is int)
 			{
-				int rowOffset = ToInt(first) - 1;
-				int columnOffset;
-				if (second == null)
-				{
-					int width = lastColumn - Column + 1;
-					columnOffset = rowOffset % width;
-					rowOffset = rowOffset / width;
-				}
-				else
-				{
-					string letters = second as string;
-					columnOffset = (letters != null ? ColumnNumber(letters) : ToInt(second)) - 1;
-				}
-				int row = Row + rowOffset;
-				int column = Column + columnOffset;
-				return new Range(sheet, row, column, row, column);
+				int r = row + ToInt(first) - 1;
+				int c = column + ToInt(second) - 1;
+				return new Range(sheet, r, c, r, c);
 			}
 
 			Range from = ToRange(first);
 			Range to = second == null ? from : ToRange(second);
 			return new Range(sheet,
-				Math.Min(from.Row, to.Row), Math.Min(from.Column, to.Column),
+				Math.Min(from.row, to.row), Math.Min(from.column, to.column),
 				Math.Max(from.lastRow, to.lastRow), Math.Max(from.lastColumn, to.lastColumn));
 		}
 
 		internal object Read(Func<Cell, object> property)
 		{
-			return sheet.Read(Row, Column, property);
+			return sheet.Read(row, column, property);
 		}
 
 		/// <summary>Sets a property on every cell of the range.</summary>
 		internal void Apply(Action<Cell> set)
 		{
-			if (Row == 1 && Column == 1 && lastRow == Worksheet.MaxRows && lastColumn == Worksheet.MaxColumns)
+			if (row == 1 && column == 1 && lastRow == Worksheet.MaxRows && lastColumn == Worksheet.MaxColumns)
 			{
 				sheet.ApplyToAll(set);
 				return;
 			}
-			for (int r = Row; r <= lastRow; r++)
+			for (int r = row; r <= lastRow; r++)
 			{
-				for (int c = Column; c <= lastColumn; c++)
+				for (int c = column; c <= lastColumn; c++)
 				{
 					set(sheet.GetOrAdd(r, c));
 				}
@@ -291,32 +236,15 @@ namespace Microsoft.Office.Interop.Excel
 			string address = cell as string;
 			if (address == null) throw new ArgumentException("Expected a Range or an address such as \"B2\".");
 
-			string[] parts = address.Replace("$", "").Split(':');
-			if (parts.Length > 2) throw new ArgumentException("Not a cell address: " + address);
-			int row1, column1, row2, column2;
-			ParseAddress(parts[0], out row1, out column1);
-			if (parts.Length == 2)
-			{
-				ParseAddress(parts[1], out row2, out column2);
-			}
-			else
-			{
-				row2 = row1;
-				column2 = column1;
-			}
-			return new Range(sheet, Math.Min(row1, row2), Math.Min(column1, column2), Math.Max(row1, row2), Math.Max(column1, column2));
-		}
-
-		static void ParseAddress(string address, out int row, out int column)
-		{
 			string text = address.Trim();
-			int split = 0;
+			int split = 0, r;
 			while (split < text.Length && char.IsLetter(text[split])) split++;
-			if (split == 0 || split == text.Length || !int.TryParse(text.Substring(split), NumberStyles.None, CultureInfo.InvariantCulture, out row))
+			if (split == 0 || split == text.Length || !int.TryParse(text.Substring(split), NumberStyles.None, CultureInfo.InvariantCulture, out r))
 			{
 				throw new ArgumentException("Not a cell address: " + address);
 			}
-			column = ColumnNumber(text.Substring(0, split));
+			int c = ColumnNumber(text.Substring(0, split));
+			return new Range(sheet, r, c, r, c);
 		}
 
 		/// <summary>"A" is 1, "Z" 26, "AA" 27.</summary>
@@ -331,15 +259,10 @@ namespace Microsoft.Office.Interop.Excel
 			return column;
 		}
 
-		static bool IsNumber(object value)
-		{
-			return value is int || value is long || value is short || value is byte || value is double || value is float || value is decimal;
-		}
-
 		internal static int ToInt(object value)
 		{
-			if (!IsNumber(value)) throw new ArgumentException("Expected a number, got " + (value == null ? "null" : value.GetType().Name) + ".");
-			return Convert.ToInt32(value, CultureInfo.InvariantCulture);
+			if (!(value is int)) throw new ArgumentException("Expected a number, got " + (value == null ? "null" : value.GetType().Name) + ".");
+			return (int)value;
 		}
 	}
 

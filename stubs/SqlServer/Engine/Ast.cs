@@ -18,8 +18,8 @@ namespace SqlServerStandIn
 		public string Schema;     // dbo for dbo.f(...)
 		public string Name;       // lower case
 		public List<Expr> Args = new List<Expr>();
-		public bool Star, Distinct;
-		public SqlType CastType;  // CAST/CONVERT target
+		public bool Star;         // COUNT(*)
+		public SqlType CastType;  // CONVERT target
 		public string DatePart;   // DATEADD/DATEDIFF/DATEPART first argument
 	}
 	internal sealed class CaseExpr : Expr { public Expr Operand; public List<Expr> Whens = new List<Expr>(), Thens = new List<Expr>(); public Expr Else; }

@@ -248,7 +248,7 @@ namespace SqlServerStandIn
 				case TokKind.QuotedIdent: return true;
 				case TokKind.Op: return t.Text == "(" || t.Text == "-" || t.Text == "+" || t.Text == "~";
 				case TokKind.Ident:
-					if (IsKw(t, "null") || IsKw(t, "case") || IsKw(t, "not") || IsKw(t, "exists") || IsKw(t, "current_timestamp")) return true;
+					if (IsKw(t, "null") || IsKw(t, "case") || IsKw(t, "not") || IsKw(t, "exists")) return true;
 					if (Reserved.Contains(t.Text)) return false;
 					if (Peek().Kind == TokKind.Op && Peek().Text == ":") return false;
 					return true;
@@ -1130,7 +1130,6 @@ namespace SqlServerStandIn
 				string kw = t.Text.ToLowerInvariant();
 				if (kw == "null") { p++; return new LiteralExpr { Value = null, Type = SqlType.Int }; }
 				if (kw == "case") return Case();
-				if (kw == "current_timestamp") { p++; return new FuncExpr { Name = "getdate" }; }
 				if (kw == "exists") return Predicate();
 				if (Reserved.Contains(kw) && !(Peek().Kind == TokKind.Op && Peek().Text == "(" && (kw == "left" || kw == "right")))
 					throw Syntax();
@@ -1166,9 +1165,9 @@ namespace SqlServerStandIn
 			return c;
 		}
 
+		// the date parts the project passes to DATEADD, DATEDIFF and DATEPART
 		static readonly HashSet<string> DateParts = new HashSet<string>(StringComparer.OrdinalIgnoreCase) {
-			"year","yy","yyyy","quarter","qq","q","month","mm","m","dayofyear","dy","y","day","dd","d","week","wk","ww","weekday","dw","w",
-			"hour","hh","minute","mi","n","second","ss","s","millisecond","ms","microsecond","mcs","nanosecond","ns" };
+			"year","yy","day","d","week","minute","mi","second","ss" };
 
 		Expr FunctionCall(List<string> parts)
 		{
@@ -1176,30 +1175,25 @@ namespace SqlServerStandIn
 			ExpectOp("(");
 			switch (f.Name)
 			{
-				case "cast": case "try_cast":
-					if (f.Schema != null) break;
-					f.Args.Add(Expression()); ExpectKw("as"); f.CastType = CastType(); ExpectOp(")");
-					return f;
-				case "convert": case "try_convert":
+				case "convert":
 					if (f.Schema != null) break;
 					f.CastType = CastType(); ExpectOp(",");
 					f.Args.Add(Expression());
 					if (AcceptOp(",")) f.Args.Add(Expression());
 					ExpectOp(")");
 					return f;
-				case "dateadd": case "datediff": case "datepart": case "datename": case "datediff_big":
+				case "dateadd": case "datediff": case "datepart":
 					if (f.Schema != null) break;
 					if ((Cur.Kind == TokKind.Ident || Cur.Kind == TokKind.String) && DateParts.Contains(Cur.Text)) f.DatePart = NormalizeDatePart(toks[p++].Text);
 					else throw Syntax();
 					while (AcceptOp(",")) f.Args.Add(Expression());
 					ExpectOp(")");
 					return f;
-				case "count": case "count_big":
+				case "count":
 					if (AcceptOp("*")) { f.Star = true; ExpectOp(")"); Over(); return f; }
 					break;
 			}
 			if (Op(")")) { p++; Over(); return f; }
-			if (AcceptKw("distinct")) f.Distinct = true; else AcceptKw("all");
 			do f.Args.Add(Expression()); while (AcceptOp(","));
 			ExpectOp(")");
 			Over();
@@ -1226,23 +1220,15 @@ namespace SqlServerStandIn
 			return t;
 		}
 
-		public static string NormalizeDatePart(string s)
+		static string NormalizeDatePart(string s)
 		{
 			switch (s.ToLowerInvariant())
 			{
-				case "year": case "yy": case "yyyy": return "year";
-				case "quarter": case "qq": case "q": return "quarter";
-				case "month": case "mm": case "m": return "month";
-				case "dayofyear": case "dy": case "y": return "dayofyear";
-				case "day": case "dd": case "d": return "day";
-				case "week": case "wk": case "ww": return "week";
-				case "weekday": case "dw": case "w": return "weekday";
-				case "hour": case "hh": return "hour";
-				case "minute": case "mi": case "n": return "minute";
-				case "second": case "ss": case "s": return "second";
-				case "millisecond": case "ms": return "millisecond";
-				case "microsecond": case "mcs": return "microsecond";
-				default: return "nanosecond";
+				case "yy": return "year";
+				case "d": return "day";
+				case "mi": return "minute";
+				case "ss": return "second";
+				default: return s.ToLowerInvariant();
 			}
 		}
 

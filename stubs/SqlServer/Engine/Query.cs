@@ -229,7 +229,7 @@ namespace SqlServerStandIn
 
 		static bool IsAggregateName(string n)
 		{
-			return n == "count" || n == "count_big" || n == "sum" || n == "avg" || n == "min" || n == "max" || n == "stdev" || n == "var";
+			return n == "count" || n == "min" || n == "max";
 		}
 
 		sealed class OutRow { public object[] Values; public Env Env; }
@@ -593,16 +593,8 @@ namespace SqlServerStandIn
 				switch (name.ToUpperInvariant())
 				{
 					case "@@IDENTITY": return lastIdentity;
-					case "@@ROWCOUNT": return rowCount;
 					case "@@ERROR": return catchError != null ? catchError.Number : 0;
 					case "@@TRANCOUNT": return tranCount;
-					case "@@FETCH_STATUS": return -1;
-					case "@@VERSION": return "SQL Server stand-in for this project (not Microsoft SQL Server)";
-					case "@@SERVERNAME": return Environment.MachineName;
-					case "@@SPID": return 51;
-					case "@@DATEFIRST": return 7;
-					case "@@NESTLEVEL": return depth;
-					case "@@PROCID": return 0;
 				}
 				throw new SqlErrorException(137, 15, "Must declare the scalar variable \"" + name + "\".");
 			}
@@ -617,7 +609,7 @@ namespace SqlServerStandIn
 			{
 				case LiteralExpr l: return l.Type ?? SqlType.Int;
 				case VarExpr v:
-					if (v.Name.StartsWith("@@")) return v.Name.Equals("@@IDENTITY", StringComparison.OrdinalIgnoreCase) ? new SqlType("numeric", 0, 38, 0) : v.Name.Equals("@@VERSION", StringComparison.OrdinalIgnoreCase) || v.Name.Equals("@@SERVERNAME", StringComparison.OrdinalIgnoreCase) ? SqlType.NVarChar : SqlType.Int;
+					if (v.Name.StartsWith("@@")) return v.Name.Equals("@@IDENTITY", StringComparison.OrdinalIgnoreCase) ? new SqlType("numeric", 0, 38, 0) : SqlType.Int;
 					{ var var = GetVar(env.Frame, v.Name); return var.Type ?? SqlType.Int; }
 				case ColumnExpr c:
 					for (Env x = env; x != null; x = x.Outer)

@@ -40,7 +40,7 @@ namespace SqlServerStandIn
 		bool fmtOnly, noCount;
 		string identityInsert;
 		readonly HashSet<string> openKeys = new HashSet<string>(StringComparer.OrdinalIgnoreCase);
-		object lastIdentity, scopeIdentity;
+		object lastIdentity;
 		int tranCount, rowCount, depth;
 		List<Action> undo = new List<Action>();
 		SqlErrorException catchError;
@@ -518,7 +518,7 @@ namespace SqlServerStandIn
 			InsertRows(t, newRows);
 			if (idIx >= 0 && newRows.Count > 0 && !t.IsVariable)
 			{
-				lastIdentity = scopeIdentity = Convert.ToDecimal(newRows[newRows.Count - 1][idIx]);
+				lastIdentity = Convert.ToDecimal(newRows[newRows.Count - 1][idIx]);
 			}
 			rowCount = newRows.Count;
 			AddResult(null, newRows.Count);
@@ -786,9 +786,8 @@ namespace SqlServerStandIn
 		{
 			outputs = new Dictionary<string, object>(StringComparer.OrdinalIgnoreCase);
 			if (name.Equals("sp_rename", StringComparison.OrdinalIgnoreCase)) { SpRename(args); return 0; }
-			if (name.Equals("sp_executesql", StringComparison.OrdinalIgnoreCase)) { SpExecuteSql(args, outputs); return 0; }
 			// every call runs under the engine's one lock, so an application lock is always granted at once
-			if (name.Equals("sp_getapplock", StringComparison.OrdinalIgnoreCase) || name.Equals("sp_releaseapplock", StringComparison.OrdinalIgnoreCase)) return 0;
+			if (name.Equals("sp_getapplock", StringComparison.OrdinalIgnoreCase)) return 0;
 			Routine r;
 			if (!db.Routines.TryGetValue(name, out r) || r.Kind != "PROCEDURE")
 				throw new SqlErrorException(2812, 16, "Could not find stored procedure '" + name + "'.");
@@ -841,16 +840,11 @@ namespace SqlServerStandIn
 				f.Vars[prm.Name] = new Variable { Type = prm.Type, Value = Values.ConvertTo(Eval(prm.Default, EmptyEnv(f)), prm.Type) };
 			}
 			bool savedNoCount = noCount;
-			object savedScope = scopeIdentity;
 			int savedTran = tranCount;
 			Enter();
-			try
-			{
-				scopeIdentity = null;
-				RunList(h.Body, f);
-			}
+			try { RunList(h.Body, f); }
 			catch (UnsupportedException e) { throw NotRun(r.Name, e); }
-			finally { depth--; noCount = savedNoCount; scopeIdentity = savedScope; }
+			finally { depth--; noCount = savedNoCount; }
 			for (int pi = 0; pi < h.Params.Count; pi++)
 			{
 				if (!h.Params[pi].Output || argOf[pi] < 0 || !args[argOf[pi]].Output) continue;
@@ -940,39 +934,6 @@ namespace SqlServerStandIn
 		static void Rename(List<string> list, string old, string nw)
 		{
 			for (int i = 0; i < list.Count; i++) if (string.Equals(list[i], old, StringComparison.OrdinalIgnoreCase)) list[i] = nw;
-		}
-
-		void SpExecuteSql(List<CallArg> args, Dictionary<string, object> outputs)
-		{
-			if (args.Count == 0) throw new SqlErrorException(201, 16, "Procedure or function 'sp_executesql' expects parameter '@statement', which was not supplied.");
-			string sql = Values.ToSqlString(args[0].Value) ?? "";
-			var f = new Frame();
-			List<Parser.RoutineParam> decl = new List<Parser.RoutineParam>();
-			if (args.Count > 1)
-			{
-				string defs = Values.ToSqlString(args[1].Value) ?? "";
-				if (defs.Trim().Length > 0) decl = new Parser("CREATE PROCEDURE p " + defs + " AS RETURN").ParseRoutine().Params;
-			}
-			foreach (var d in decl) f.Vars[d.Name] = new Variable { Type = d.Type };
-			int pos = 0;
-			for (int i = 2; i < args.Count; i++)
-			{
-				var a = args[i];
-				string n = string.IsNullOrEmpty(a.Name) ? (pos < decl.Count ? decl[pos++].Name : null) : (a.Name.StartsWith("@") ? a.Name : "@" + a.Name);
-				Variable v;
-				if (n == null || !f.Vars.TryGetValue(n, out v)) throw new SqlErrorException(8145, 16, (n ?? "@?") + " is not a parameter for procedure sp_executesql.");
-				v.Value = Values.ConvertTo(a.Value, v.Type);
-			}
-			var stmts = new Parser(sql).ParseBatch();
-			Enter();
-			try { RunBatch(stmts, f); }
-			finally { depth--; }
-			for (int i = 2; i < args.Count; i++)
-				if (args[i].Output && args[i].Name != null)
-				{
-					string n = args[i].Name.StartsWith("@") ? args[i].Name : "@" + args[i].Name;
-					outputs[n] = f.Vars[n].Value; outputs[PositionKey(i)] = f.Vars[n].Value;
-				}
 		}
 	}
 }

@@ -1,6 +1,6 @@
 // Stand-in for SQL Server written for this project (not SQL Server): the catalog views the project
 // queries (INFORMATION_SCHEMA.TABLES/ROUTINES/COLUMNS, sys.indexes, sys.data_spaces,
-// sys.symmetric_keys, sys.certificates, sys.objects, sys.tables), built from the store on each use.
+// sys.symmetric_keys, sys.certificates), built from the store on each use.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -131,30 +131,6 @@ namespace SqlServerStandIn
 						var t = View("certificates", "name:s", "certificate_id:i", "principal_id:i", "subject:s", "expiry_date:d", "start_date:d");
 						int id = 256;
 						foreach (var kv in db.Certificates) t.Rows.Add(new object[] { kv.Key, id++, 1, kv.Key, new DateTime(2099, 12, 31), kv.Value });
-						return t;
-					}
-				case "objects": case "tables": case "procedures":
-					{
-						var t = View(name, "name:s", "object_id:i", "schema_id:i", "parent_object_id:i", "type:v", "type_desc:s", "create_date:d", "modify_date:d");
-						if (name != "procedures")
-							foreach (var x in db.Tables.Values.OrderBy(x => x.ObjectId)) t.Rows.Add(new object[] { x.Name, x.ObjectId, 1, 0, "U ", "USER_TABLE", x.Created, x.Created });
-						if (name != "tables")
-							foreach (var r in db.Routines.Values.OrderBy(x => x.ObjectId))
-							{
-								if (name == "procedures" && r.Kind != "PROCEDURE") continue;
-								string ty = r.Kind == "PROCEDURE" ? "P " : r.Kind == "TRIGGER" ? "TR" : "FN";
-								string desc = r.Kind == "PROCEDURE" ? "SQL_STORED_PROCEDURE" : r.Kind == "TRIGGER" ? "SQL_TRIGGER" : "SQL_SCALAR_FUNCTION";
-								int parent = r.TriggerTable != null && db.Tables.ContainsKey(r.TriggerTable) ? db.Tables[r.TriggerTable].ObjectId : 0;
-								t.Rows.Add(new object[] { r.Name, r.ObjectId, 1, parent, ty, desc, r.Created, r.Altered });
-							}
-						if (name == "objects")
-							foreach (var c in db.Constraints.Values.OrderBy(x => x.ObjectId))
-							{
-								string ty = c.Kind == "PK" ? "PK" : c.Kind == "UQ" ? "UQ" : c.Kind == "F" ? "F " : c.Kind == "C" ? "C " : "D ";
-								string desc = c.Kind == "PK" ? "PRIMARY_KEY_CONSTRAINT" : c.Kind == "UQ" ? "UNIQUE_CONSTRAINT" : c.Kind == "F" ? "FOREIGN_KEY_CONSTRAINT" : c.Kind == "C" ? "CHECK_CONSTRAINT" : "DEFAULT_CONSTRAINT";
-								int parent = db.Tables.ContainsKey(c.Table) ? db.Tables[c.Table].ObjectId : 0;
-								t.Rows.Add(new object[] { c.Name, c.ObjectId, 1, parent, ty, desc, DateTime.Now, DateTime.Now });
-							}
 						return t;
 					}
 			}

@@ -355,19 +355,9 @@ namespace SqlServerStandIn
 				var d = (DateTime)v;
 				switch (style)
 				{
-					case 101: return d.ToString("MM/dd/yyyy", Inv);
 					case 1: return d.ToString("MM/dd/yy", Inv);
-					case 102: return d.ToString("yyyy.MM.dd", Inv);
-					case 103: return d.ToString("dd/MM/yyyy", Inv);
-					case 108: case 8: return d.ToString("HH:mm:ss", Inv);
-					case 110: return d.ToString("MM-dd-yyyy", Inv);
-					case 111: return d.ToString("yyyy/MM/dd", Inv);
-					case 112: return d.ToString("yyyyMMdd", Inv);
-					case 120: case 20: return d.ToString("yyyy-MM-dd HH:mm:ss", Inv);
-					case 121: case 21: case 25: return d.ToString("yyyy-MM-dd HH:mm:ss.fff", Inv);
-					case 126: return d.ToString("yyyy-MM-ddTHH:mm:ss.fff", Inv);
-					case 114: return d.ToString("HH:mm:ss:fff", Inv);
-					case 100: case 0: default:
+					case 24: return d.ToString("HH:mm:ss", Inv);
+					default:
 						string mon = d.ToString("MMM", Inv);
 						string day = d.Day.ToString(Inv).PadLeft(2);
 						string hour = (d.Hour % 12 == 0 ? 12 : d.Hour % 12).ToString(Inv).PadLeft(2);
