@@ -62,9 +62,7 @@ namespace WELRITRO.Tests
 		[Fact]
 		public void GetStatesAnswersFromTheRowsTheInstallerLoaded()
 		{
-			ServerAccess sa = new ServerAccess(db.DataSource, InstalledDatabase.Catalog, InstalledDatabase.User, "");
-			sa.SetUpFactory();
-			using (SqlDataThread sqlData = new SqlDataThread(sa))
+			using (SqlDataThread sqlData = new SqlDataThread(db.Department()))
 			{
 				DataTable states = sqlData.GetStates().Tables[0];
 				Assert.Equal(56, states.Rows.Count);
@@ -96,9 +94,7 @@ namespace WELRITRO.Tests
 		[Fact]
 		public void NotificationMapLinkFallsBackToCoordinatesWrittenAsTheCallAddress()
 		{
-			ServerAccess sa = new ServerAccess(db.DataSource, InstalledDatabase.Catalog, InstalledDatabase.User, "");
-			sa.SetUpFactory();
-			SqlDataThread.accessParms.Add(sa);
+			SqlDataThread.accessParms.Add(db.Department());
 			try
 			{
 				// No position is stored for it and the geocoder finds none, so the address itself is read as coordinates.
@@ -115,9 +111,7 @@ namespace WELRITRO.Tests
 		[Fact]
 		public void ReportLoadsItsColumnsFromTheDepartmentByPosition()
 		{
-			ServerAccess sa = new ServerAccess(db.DataSource, InstalledDatabase.Catalog, InstalledDatabase.User, "");
-			sa.SetUpFactory();
-			SqlDataThread.accessParms.Add(sa);
+			SqlDataThread.accessParms.Add(db.Department());
 			try
 			{
 				AmbulanceTransportDetails report = new AmbulanceTransportDetails();

@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Data.SqlClient;
 using SqlServerStandIn;
 using TalmeVel;
+using WELRITRO.BL.Data.SqlData;
 using Xunit;
 
 [assembly: CollectionBehavior(DisableTestParallelization = true)]
@@ -56,6 +57,16 @@ namespace WELRITRO.Tests
 			db.conn.Open();
 			new SQLUpdater(new List<SqlUpdaterThreadData> { db }).ExecuteUpdater();
 			return db;
+		}
+
+		/// <summary>
+		/// The database's access for the business layer, set up as the program's start does it.
+		/// </summary>
+		public ServerAccess Department()
+		{
+			ServerAccess sa = new ServerAccess(DataSource, Catalog, User, "");
+			sa.SetUpFactory();
+			return sa;
 		}
 
 		/// <summary>

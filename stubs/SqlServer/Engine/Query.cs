@@ -355,13 +355,8 @@ namespace SqlServerStandIn
 				var keyed = rows.Select((r, idx) => new { r, idx, keys = q.OrderBy.Select(o => OrderValue(o.Expr, r, items, res)).ToArray() }).ToList();
 				keyed.Sort((a, b) =>
 				{
-					for (int k = 0; k < q.OrderBy.Count; k++)
-					{
-						object x = a.keys[k], y = b.keys[k];
-						int c = x == null ? (y == null ? 0 : -1) : y == null ? 1 : Values.Compare(x, y);
-						if (c != 0) return q.OrderBy[k].Desc ? -c : c;
-					}
-					return a.idx.CompareTo(b.idx);
+					int c = CompareOrderKeys(a.keys, b.keys, q.OrderBy);
+					return c != 0 ? c : a.idx.CompareTo(b.idx);
 				});
 				rows = keyed.Select(k => k.r).ToList();
 			}
@@ -373,6 +368,18 @@ namespace SqlServerStandIn
 			}
 			res.Rows = rows.Select(r => r.Values).ToList();
 			return res;
+		}
+
+		/// <summary>Compares two rows' ORDER BY keys: NULL first, each key descending where asked.</summary>
+		static int CompareOrderKeys(object[] a, object[] b, List<OrderItem> orderBy)
+		{
+			for (int k = 0; k < orderBy.Count; k++)
+			{
+				object x = a[k], y = b[k];
+				int c = x == null ? (y == null ? 0 : -1) : y == null ? 1 : Values.Compare(x, y);
+				if (c != 0) return orderBy[k].Desc ? -c : c;
+			}
+			return 0;
 		}
 
 		object OrderValue(Expr e, OutRow r, List<SelectItem> items, QueryResult res)
@@ -406,13 +413,8 @@ namespace SqlServerStandIn
 				var keyed = envs.Select((e, idx) => new { e, idx, keys = q.OrderBy.Select(o => Eval(o.Expr, e)).ToArray() }).ToList();
 				keyed.Sort((a, b) =>
 				{
-					for (int k = 0; k < q.OrderBy.Count; k++)
-					{
-						object x = a.keys[k], y = b.keys[k];
-						int c = x == null ? (y == null ? 0 : -1) : y == null ? 1 : Values.Compare(x, y);
-						if (c != 0) return q.OrderBy[k].Desc ? -c : c;
-					}
-					return a.idx.CompareTo(b.idx);
+					int c = CompareOrderKeys(a.keys, b.keys, q.OrderBy);
+					return c != 0 ? c : a.idx.CompareTo(b.idx);
 				});
 				envs = keyed.Select(k => k.e).ToList();
 			}
