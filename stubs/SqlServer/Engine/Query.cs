@@ -352,13 +352,7 @@ namespace SqlServerStandIn
 			}
 			if (q.OrderBy != null && rows.Count > 1)
 			{
-				var keyed = rows.Select((r, idx) => new { r, idx, keys = q.OrderBy.Select(o => OrderValue(o.Expr, r, items, res)).ToArray() }).ToList();
-				keyed.Sort((a, b) =>
-				{
-					int c = CompareOrderKeys(a.keys, b.keys, q.OrderBy);
-					return c != 0 ? c : a.idx.CompareTo(b.idx);
-				});
-				rows = keyed.Select(k => k.r).ToList();
+				rows = SortByOrderKeys(rows, r => q.OrderBy.Select(o => OrderValue(o.Expr, r, items, res)).ToArray(), q.OrderBy);
 			}
 			if (q.Top != null)
 			{
@@ -370,16 +364,21 @@ namespace SqlServerStandIn
 			return res;
 		}
 
-		/// <summary>Compares two rows' ORDER BY keys: NULL first, each key descending where asked.</summary>
-		static int CompareOrderKeys(object[] a, object[] b, List<OrderItem> orderBy)
+		/// <summary>Sorts rows by their ORDER BY keys, stably: NULL first, each key descending where asked.</summary>
+		static List<T> SortByOrderKeys<T>(List<T> rows, Func<T, object[]> keysOf, List<OrderItem> orderBy)
 		{
-			for (int k = 0; k < orderBy.Count; k++)
+			var keyed = rows.Select((r, idx) => new { r, idx, keys = keysOf(r) }).ToList();
+			keyed.Sort((a, b) =>
 			{
-				object x = a[k], y = b[k];
-				int c = x == null ? (y == null ? 0 : -1) : y == null ? 1 : Values.Compare(x, y);
-				if (c != 0) return orderBy[k].Desc ? -c : c;
-			}
-			return 0;
+				for (int k = 0; k < orderBy.Count; k++)
+				{
+					object x = a.keys[k], y = b.keys[k];
+					int c = x == null ? (y == null ? 0 : -1) : y == null ? 1 : Values.Compare(x, y);
+					if (c != 0) return orderBy[k].Desc ? -c : c;
+				}
+				return a.idx.CompareTo(b.idx);
+			});
+			return keyed.Select(k => k.r).ToList();
 		}
 
 		object OrderValue(Expr e, OutRow r, List<SelectItem> items, QueryResult res)
@@ -410,13 +409,7 @@ namespace SqlServerStandIn
 			var envs = RowEnvs(q, f, null, out scope, out single);
 			if (q.OrderBy != null && envs.Count > 1)
 			{
-				var keyed = envs.Select((e, idx) => new { e, idx, keys = q.OrderBy.Select(o => Eval(o.Expr, e)).ToArray() }).ToList();
-				keyed.Sort((a, b) =>
-				{
-					int c = CompareOrderKeys(a.keys, b.keys, q.OrderBy);
-					return c != 0 ? c : a.idx.CompareTo(b.idx);
-				});
-				envs = keyed.Select(k => k.e).ToList();
+				envs = SortByOrderKeys(envs, e => q.OrderBy.Select(o => Eval(o.Expr, e)).ToArray(), q.OrderBy);
 			}
 			if (q.Top != null)
 			{
