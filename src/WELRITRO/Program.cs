@@ -26,9 +26,10 @@ namespace WELRITRO
 			List<SqlUpdaterThreadData> databases = ReadDepartmentDatabases();
 			using (SplashScreen splash = new SplashScreen())
 			{
-				// The licence check ends the program with Application.Exit(), which closes this window.
+				// The licence check ends the program with Application.Exit(), which raises this window's
+				// FormClosing (Mono raises no FormClosed then).
 				bool programEnded = false;
-				splash.FormClosed += (sender, e) => programEnded = true;
+				splash.FormClosing += (sender, e) => programEnded = true;
 				splash.Show();
 				SQLUpdater.PrepStaticItems(false);
 				new SQLUpdater(databases).ExecuteUpdater();

@@ -473,8 +473,8 @@ namespace WELRITRO.BL.Data {
 
 		/// <summary>
 		/// Moves the applied hint to the front and trims the list to maxHints. With 10 entries and
-		/// maxHints 10, adding a new one drops the last. With maxHints 0, set by the table
-		/// constructor, every entry is removed.
+		/// maxHints 10, adding a new one drops the last. A list read from a table (maxHints 0) has
+		/// no maximum and is not trimmed.
 		/// </summary>
 		public void NewHintApplied(string s) {
 			foreach(var t in hints) {
@@ -484,7 +484,7 @@ namespace WELRITRO.BL.Data {
 				}
 			}
 			hints.Insert(0, s);
-			while(hints.Count > maxHints) {
+			while(maxHints > 0 && hints.Count > maxHints) {
 				hints.RemoveAt(hints.Count - 1);
 			}
 		}

@@ -77,7 +77,7 @@ namespace WELRITRO.BL.Data.Reports
             hasBoolFilter = true;
             boolFilterName = "Search Calls Requiring Review";
             friendlyFormName = "Calls With TRAUMA Data";
-            formFilterName = "CallsWithReactData";
+            formFilterName = "CallsWithTraumaData";
             this.showArchives = showArchives;
 
             likePatientAcceptance = new List<string>();
@@ -229,7 +229,7 @@ namespace WELRITRO.BL.Data.Reports
                 // in LoadData applies here.
                 using (PrintDataTable prntDoc = new PrintDataTable(dateInfo, myFilterInfo, Environment.UserName,
                                                         reportDataTable.DefaultView.ToTable(), printGuide, 
-                                                        "REACT Calls", "REACT Calls", PrintDataTable.PRINTTYPE.Print,
+                                                        "TRAUMA Calls", "TRAUMA Calls", PrintDataTable.PRINTTYPE.Print,
                                                         ""))
                 {
                     prntDoc.Execute();

@@ -248,6 +248,7 @@ namespace WELRITRO.BL.Data.Reports
                 dt.Columns.Remove(dt.Columns["MasterCatalog"]);
                 dt.Columns.Remove(dt.Columns["MasterIdx"]);
                 dt.Columns.Remove(dt.Columns["Vehicle"]);
+                dt.Columns.Remove(dt.Columns["DispatchTime"]);
 
                 //Define our parameters.
                 string REPORT_TITLE = "First-In / Last-Out Times : " + @SiteParameters.GetFDAcronym(fdNum);

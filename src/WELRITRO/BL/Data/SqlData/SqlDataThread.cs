@@ -1262,9 +1262,12 @@ namespace WELRITRO.BL.Data.SqlData
 			string command = "StorePrePlan";
 			DbCommand cmd = sa.sqlDB.GetStoredProcCommand(command);
 
-			// Parts are joined with single spaces whatever they hold, so empty parts leave extra
-			// spaces. "12", "", "Main", "St", "", "" gives "12  Main St  ".
-			sa.sqlDB.AddInParameter(cmd, "street", DbType.String, num + " " + prefix + " " + street + " " + streetType + " " + suffix + " " + apt);
+			// Stored in the form GetAddressesFromPreplanTable searches for: runs of spaces collapsed,
+			// " #" before a given apartment. "12", "", "Main", "St", "", "3B" gives "12 Main St #3B".
+			string address = (num + " " + prefix + " " + street + " " + streetType + " " + suffix).Trim() + (apt.Length > 0 ? " #" + apt : "");
+			while (address.Contains("  "))
+				address = address.Replace("  ", " ");
+			sa.sqlDB.AddInParameter(cmd, "street", DbType.String, address);
 			sa.sqlDB.AddInParameter(cmd, "city", DbType.String, city);
 			sa.sqlDB.AddInParameter(cmd, "state", DbType.String, state);
 			sa.sqlDB.AddInParameter(cmd, "zip", DbType.Int32, zip);
