@@ -126,5 +126,33 @@ namespace WELRITRO.Tests
 				SqlDataThread.accessParms.Clear();
 			}
 		}
+
+		[Fact]
+		public void TraumaAndReactReportsKeepTheirSavedFiltersApart()
+		{
+			SqlDataThread.accessParms.Add(db.Department());
+			try
+			{
+				CallsHavingTraumaData trauma = new CallsHavingTraumaData();
+				CallsHavingReactData react = new CallsHavingReactData();
+				using (SqlDataThread sqlData = new SqlDataThread(SqlDataThread.accessParms[0]))
+				{
+					sqlData.UpdateSearchFilters(0, trauma.formFilterName, "Saved", new List<string> { "Accepted", "", "", "", "", "" }, "tester");
+					sqlData.UpdateSearchFilters(0, react.formFilterName, "Saved", new List<string> { "Declined%", "", "", "", "", "" }, "tester");
+				}
+
+				trauma.selectedFormFilter = react.selectedFormFilter = "Saved";
+				trauma.SetDateInfo(new System.DateTime(2024, 1, 1), new System.DateTime(2024, 1, 2));
+				react.SetDateInfo(new System.DateTime(2024, 1, 1), new System.DateTime(2024, 1, 2));
+				trauma.LoadData();
+				react.LoadData();
+				Assert.Equal(new[] { "Accepted" }, trauma.likePatientAcceptance);
+				Assert.Equal(new[] { "Declined%" }, react.likePatientAcceptance);
+			}
+			finally
+			{
+				SqlDataThread.accessParms.Clear();
+			}
+		}
 	}
 }
