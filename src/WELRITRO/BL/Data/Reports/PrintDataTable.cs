@@ -70,7 +70,14 @@ namespace WELRITRO.BL.Data.Reports
                 document.DocumentName = documentTitle;
                 document.PrintController = new StandardPrintController();
                 int page = 0;
-                document.PrintPage += (sender, e) => { e.HasMorePages = RenderPage(e.Graphics, e.MarginBounds, page++); };
+                document.PrintPage += (sender, e) =>
+                {
+                    // Laid out in points, from the margins in hundredths of an inch: Mono places
+                    // printed text in points whatever the page unit is.
+                    e.Graphics.PageUnit = GraphicsUnit.Point;
+                    Rectangle m = e.MarginBounds;
+                    e.HasMorePages = RenderPage(e.Graphics, new Rectangle(m.X * 72 / 100, m.Y * 72 / 100, m.Width * 72 / 100, m.Height * 72 / 100), page++);
+                };
                 document.DefaultPageSettings.Landscape = true;
                 document.Print();
             }
@@ -161,7 +168,9 @@ namespace WELRITRO.BL.Data.Reports
             {
                 return 0;
             }
-            using (StringFormat format = new StringFormat { Alignment = alignment })
+            // NoClip: under Mono a printer's Graphics has an empty visible area, which would clip away
+            // all text laid out in a rectangle. Each rectangle is measured to fit its text.
+            using (StringFormat format = new StringFormat(StringFormatFlags.NoClip) { Alignment = alignment })
             {
                 SizeF size = g.MeasureString(text, font, (int)width, format);
                 if (draw)
@@ -191,7 +200,7 @@ namespace WELRITRO.BL.Data.Reports
             float x = left;
             for (int i = 0; i < cells.Length; i++)
             {
-                using (StringFormat format = new StringFormat { Alignment = printGuide.IsRightAligned(index[i]) ? StringAlignment.Far : StringAlignment.Near })
+                using (StringFormat format = new StringFormat(StringFormatFlags.NoClip) { Alignment = printGuide.IsRightAligned(index[i]) ? StringAlignment.Far : StringAlignment.Near })
                 {
                     g.DrawString(cells[i], font, Brushes.Black, new RectangleF(x, top, width[i], height), format);
                 }
