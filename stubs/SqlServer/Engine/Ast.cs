@@ -95,7 +95,7 @@ namespace SqlServerStandIn
 	internal sealed class CreateIndexStmt : Stmt { public string Name; public NamedSource Table; public bool Unique, Clustered; public List<string> Columns = new List<string>(), Include = new List<string>(); }
 	internal sealed class DropStmt : Stmt { public string Kind; public List<NamedSource> Names = new List<NamedSource>(); public bool IfExists; public List<string> IndexTables; }
 	internal sealed class CreateRoutineStmt : Stmt { public string Kind; public bool Alter; public NamedSource Name; public string Definition; public NamedSource TriggerTable; }
-	internal sealed class KeyStmt : Stmt { public string Kind; public string Op; public string Name; } // MASTER/CERTIFICATE/SYMMETRIC; CREATE/OPEN/CLOSE/DROP
+	internal sealed class KeyStmt : Stmt { public string Kind; public string Op; public string Name; public string Algorithm; } // MASTER/CERTIFICATE/SYMMETRIC; CREATE/OPEN/CLOSE/DROP
 	internal sealed class SetOptionStmt : Stmt { public string Option; public string Value; public NamedSource Table; }
 	internal sealed class DeclareVar { public string Name; public SqlType Type; public Expr Init; public CreateTableStmt TableDef; }
 	internal sealed class DeclareStmt : Stmt { public List<DeclareVar> Vars = new List<DeclareVar>(); }

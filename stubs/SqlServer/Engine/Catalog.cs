@@ -1,8 +1,9 @@
 // Stand-in for SQL Server written for this project (not SQL Server): the in-memory store of one
-// catalog (tables and rows, routines as text, indexes, constraints, key names).
+// catalog (tables and rows, routines as text, indexes, constraints, key names and secrets).
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using System.Security.Cryptography;
 
 namespace SqlServerStandIn
 {
@@ -150,6 +151,7 @@ namespace SqlServerStandIn
 		public readonly Dictionary<string, ConstraintInfo> Constraints = new Dictionary<string, ConstraintInfo>(StringComparer.OrdinalIgnoreCase);
 		public readonly List<IndexInfo> Indexes = new List<IndexInfo>();
 		public readonly Dictionary<string, Guid> SymmetricKeys = new Dictionary<string, Guid>(StringComparer.OrdinalIgnoreCase);
+		public readonly Dictionary<string, SymmetricAlgorithm> KeySecrets = new Dictionary<string, SymmetricAlgorithm>(StringComparer.OrdinalIgnoreCase); // a symmetric key's random secret
 		public readonly Dictionary<string, DateTime> Certificates = new Dictionary<string, DateTime>(StringComparer.OrdinalIgnoreCase);
 		int nextObjectId = 1000;
 

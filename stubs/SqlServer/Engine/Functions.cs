@@ -1,9 +1,11 @@
 // Stand-in for SQL Server written for this project (not SQL Server): the built-in functions and
-// aggregates the project's SQL uses (with the date parts it passes them), and user-defined functions.
+// aggregates the project's SQL uses (with the date parts it passes them), ENCRYPTBYKEY and
+// DECRYPTBYKEY with the catalog's symmetric keys, and user-defined functions.
 using System;
 using System.Collections.Generic;
 using System.Globalization;
 using System.Linq;
+using System.Security.Cryptography;
 using System.Text;
 
 namespace SqlServerStandIn
@@ -127,9 +129,50 @@ namespace SqlServerStandIn
 						string n = Str(Arg(fx, 0, env)); Guid g;
 						return n != null && db.SymmetricKeys.TryGetValue(n, out g) && !n.StartsWith("##") ? (object)g : null;
 					}
-				case "encryptbykey": case "decryptbykey": throw new UnsupportedException("the encryption functions");
+				case "encryptbykey":
+					{
+						ArgCount(fx, 2, 2);
+						object g = Arg(fx, 0, env), v = Arg(fx, 1, env);
+						SymmetricAlgorithm alg = g == null || v == null ? null : OpenKey((Guid)Values.ConvertTo(g, SqlType.Guid));
+						if (alg == null) return null;
+						Column ignore; // nvarchar as UTF-16, varchar one byte a character
+						byte[] plain = v as byte[] ?? (TypeOf(fx.Args[1], env, out ignore).Name.StartsWith("n") ? Encoding.Unicode : Encoding.GetEncoding(28591)).GetBytes(Str(v));
+						alg.GenerateIV();
+						using (var enc = alg.CreateEncryptor())
+						{
+							byte[] body = enc.TransformFinalBlock(KeyMagic.Concat(plain).ToArray(), 0, KeyMagic.Length + plain.Length);
+							return ((Guid)Values.ConvertTo(g, SqlType.Guid)).ToByteArray().Concat(alg.IV).Concat(body).ToArray();
+						}
+					}
+				case "decryptbykey":
+					{
+						ArgCount(fx, 1, 1);
+						object v = Arg(fx, 0, env); if (v == null) return null;
+						var b = (byte[])Values.ConvertTo(v, SqlType.VarBinaryMax);
+						SymmetricAlgorithm alg = b.Length < 16 ? null : OpenKey(new Guid(b.Take(16).ToArray()));
+						int ivLen = alg == null ? 0 : alg.BlockSize / 8;
+						if (alg == null || b.Length < 16 + ivLen) return null;
+						try
+						{
+							byte[] plain;
+							using (var dec = alg.CreateDecryptor(alg.Key, b.Skip(16).Take(ivLen).ToArray())) plain = dec.TransformFinalBlock(b, 16 + ivLen, b.Length - 16 - ivLen);
+							return plain.Take(KeyMagic.Length).SequenceEqual(KeyMagic) ? plain.Skip(KeyMagic.Length).ToArray() : null;
+						}
+						catch (CryptographicException) { return null; } // not this key's ciphertext
+					}
 			}
 			throw new UnsupportedException("the function " + fx.Name.ToUpperInvariant() + "()");
+		}
+
+		/// <summary>Leads the clear text inside each ciphertext, so DECRYPTBYKEY knows its own key's ciphertext.</summary>
+		static readonly byte[] KeyMagic = BitConverter.GetBytes(0xbaadf00d);
+
+		/// <summary>The secret of the symmetric key with this GUID when the session has the key open; otherwise null.</summary>
+		SymmetricAlgorithm OpenKey(Guid g)
+		{
+			string name = db.SymmetricKeys.FirstOrDefault(k => k.Value == g).Key;
+			SymmetricAlgorithm alg;
+			return name != null && openKeys.Contains(name) && db.KeySecrets.TryGetValue(name, out alg) ? alg : null;
 		}
 
 		internal static string BareName(string n)

@@ -704,7 +704,13 @@ namespace SqlServerStandIn
 			}
 			if (!alter && AcceptKw("master")) { ExpectKw("key"); SkipOptions(); return new KeyStmt { Kind = "MASTER", Op = "CREATE", Name = "##MS_DatabaseMasterKey##" }; }
 			if (!alter && AcceptKw("certificate")) { var k = new KeyStmt { Kind = "CERTIFICATE", Op = "CREATE", Name = Ident() }; SkipOptions(); return k; }
-			if (!alter && AcceptKw("symmetric")) { ExpectKw("key"); var k = new KeyStmt { Kind = "SYMMETRIC", Op = "CREATE", Name = Ident() }; SkipOptions(); return k; }
+			if (!alter && AcceptKw("symmetric"))
+			{
+				ExpectKw("key"); var k = new KeyStmt { Kind = "SYMMETRIC", Op = "CREATE", Name = Ident() };
+				int from = p; SkipOptions();
+				for (int i = from; i + 2 < p; i++) if (IsKw(toks[i], "algorithm") && toks[i + 1].Text == "=") k.Algorithm = toks[i + 2].Text.ToUpperInvariant();
+				return k;
+			}
 			if (Kw("database") || Kw("schema") || Kw("login") || Kw("user") || Kw("role") || Kw("type") || Kw("synonym") || Kw("sequence") || Kw("statistics"))
 				throw Unsupported(first.Text.ToUpperInvariant() + " " + Cur.Text.ToUpperInvariant());
 			throw Syntax();

@@ -4,6 +4,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Runtime.CompilerServices;
+using System.Security.Cryptography;
 
 namespace SqlServerStandIn
 {
@@ -721,10 +722,16 @@ namespace SqlServerStandIn
 					return;
 				case "SYMMETRIC CREATE":
 					if (db.SymmetricKeys.ContainsKey(x.Name)) throw new SqlErrorException(15282, 16, "A key with name '" + x.Name + "' or user defined unique identifier already exists or you do not have permissions to create it.");
+					if (x.Algorithm != "TRIPLE_DES" && x.Algorithm != "TRIPLE_DES_3KEY") throw new UnsupportedException("the symmetric key algorithm " + x.Algorithm);
+					SymmetricAlgorithm alg = TripleDES.Create();
+					alg.KeySize = x.Algorithm == "TRIPLE_DES" ? 128 : 192;
+					alg.GenerateKey();
 					db.SymmetricKeys[x.Name] = Guid.NewGuid();
+					db.KeySecrets[x.Name] = alg;
 					return;
 				case "SYMMETRIC DROP":
 					if (!db.SymmetricKeys.Remove(x.Name)) throw new SqlErrorException(15151, 16, "Cannot drop the symmetric key '" + x.Name + "', because it does not exist or you do not have permission.");
+					db.KeySecrets.Remove(x.Name);
 					return;
 				case "SYMMETRIC OPEN":
 					if (!db.SymmetricKeys.ContainsKey(x.Name) || x.Name.StartsWith("##"))
