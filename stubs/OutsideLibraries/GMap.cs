@@ -1,6 +1,9 @@
 // Stand-in for GMap.NET (no registry serves it here): only the members this project calls.
-// Google's geocoder cannot be reached from this build, so GetPoint always answers that no point
-// was found and says why; the callers' own handling of that case runs.
+// Google's geocoder cannot be reached from this build, so GetPoint answers from the addresses of
+// stubs/WebServices/Addresses.txt (linked in as a resource), a plain stand-in for the geocoder.
+using System.Linq;
+using WebServicesStandIn;
+
 namespace GMap.NET
 {
 	public enum AccessMode { ServerOnly, ServerAndCache, CacheOnly }
@@ -14,6 +17,8 @@ namespace GMap.NET
 		G_GEO_SUCCESS,
 		/// <summary>The geocoding service could not be reached or failed; no point was found.</summary>
 		G_GEO_SERVER_ERROR,
+		/// <summary>No point matches the address.</summary>
+		G_GEO_UNKNOWN_ADDRESS,
 	}
 
 	/// <summary>A position in degrees of latitude and longitude.</summary>
@@ -49,13 +54,16 @@ namespace GMap.NET.MapProviders
 		}
 
 		/// <summary>
-		/// Geocodes keywords (an address). The service is not reachable from this build, so the
-		/// answer is always null with status G_GEO_SERVER_ERROR.
+		/// Geocodes keywords (an address such as "100 N Charles St, Baltimore MD"): the position of
+		/// the first address of the data whose house number, street and city begin the keywords, with
+		/// G_GEO_SUCCESS; null with G_GEO_UNKNOWN_ADDRESS when none does.
 		/// </summary>
 		public PointLatLng? GetPoint(string keywords, out GeoCoderStatusCode status)
 		{
-			status = GeoCoderStatusCode.G_GEO_SERVER_ERROR;
-			return null;
+			string words = Addresses.Words(keywords) + " ";
+			Address found = Addresses.All.FirstOrDefault(a => words.StartsWith(Addresses.Words(a.Line + " " + a.City) + " "));
+			status = found == null ? GeoCoderStatusCode.G_GEO_UNKNOWN_ADDRESS : GeoCoderStatusCode.G_GEO_SUCCESS;
+			return found == null ? (PointLatLng?)null : new PointLatLng(found.Lat, found.Lng);
 		}
 	}
 }

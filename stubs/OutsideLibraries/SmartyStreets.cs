@@ -1,8 +1,11 @@
 // Stand-in for the SmartyStreets .NET SDK (SmartyStreets, SmartyStreets.USAutocompleteApi), which
 // no registry serves here: only the members this project calls. The service cannot be reached from
-// this build, so Client.Send always throws SmartyException and leaves the lookup without a result.
+// this build, so Client.Send answers from the addresses of stubs/WebServices/Addresses.txt (linked in
+// as a resource), a plain stand-in for the service.
 using System;
 using System.Collections.Generic;
+using System.Linq;
+using WebServicesStandIn;
 
 namespace SmartyStreets
 {
@@ -35,11 +38,21 @@ namespace SmartyStreets.USAutocompleteApi
 		{
 		}
 
-		/// <summary>Would fill lookup.Result; here it always throws, as the service is not reachable.</summary>
+		/// <summary>
+		/// Fills lookup.Result with the addresses of the data that begin with Prefix and lie in the
+		/// filters' cities and states (blank filters pass every address).
+		/// </summary>
 		public void Send(Lookup lookup)
 		{
 			if (lookup == null) throw new ArgumentNullException("lookup");
-			throw new SmartyException("The SmartyStreets US Autocomplete service is not reachable from this build; no suggestions for \"" + lookup.Prefix + "\".");
+			if (string.IsNullOrWhiteSpace(lookup.Prefix)) throw new SmartyException("Send: Prefix must be passed and must be at least one character long.");
+			lookup.Result = Addresses.Matching(lookup.Prefix).Where(a => Allows(lookup.CityFilter, a.City) && Allows(lookup.StateFilter, a.State))
+				.Select(a => new Suggestion { Text = a.Line + ", " + a.City + ", " + a.State, StreetLine = a.Line, City = a.City, State = a.State }).ToArray();
+		}
+
+		static bool Allows(List<string> filter, string value)
+		{
+			return filter.All(string.IsNullOrWhiteSpace) || filter.Any(f => string.Equals(f.Trim(), value, StringComparison.OrdinalIgnoreCase));
 		}
 	}
 

@@ -68,7 +68,7 @@ namespace WELRITRO.BL.Data.Mapping
             {
                 var key_Id = MappingDataThreadManagement.SmartyStreetsAuthId;
                 var token_Id = MappingDataThreadManagement.SmartyStreetsAuthToken;
-                string api_Address = $"https://us-autocomplete-pro.api.smarty.com/lookup?auth-id={key_Id}&auth-token={token_Id}";
+                string api_Address = SiteParameters.GetSiteParameterValue(0, "SmartyStreetsUrl", "https://us-autocomplete-pro.api.smarty.com")[0] + $"/lookup?auth-id={key_Id}&auth-token={token_Id}";
 
                 // Feed the search text.
                 api_Address += "&search=" + WebUtility.UrlEncode(e.Text.Trim());

@@ -25,12 +25,12 @@ namespace WELRITRO.BL.Data.Mapping
         private bool mustCallAutoComplete;
         private MappingAutoCompleteHandler acHandler;
 
-        public static string HereAppId { get { return "YOUR_HERE_APP_ID"; } }
-        public static string HereAppCode { get { return "YOUR_HERE_APP_CODE"; } }
-        public static string HereApiKey { get { return "YOUR_HERE_API_KEY"; } }
+        public static string HereAppId { get { return SiteParameters.GetSiteParameterValue(0, "HereAppId", "YOUR_HERE_APP_ID")[0]; } }
+        public static string HereAppCode { get { return SiteParameters.GetSiteParameterValue(0, "HereAppCode", "YOUR_HERE_APP_CODE")[0]; } }
+        public static string HereApiKey { get { return SiteParameters.GetSiteParameterValue(0, "HereApiKey", "YOUR_HERE_API_KEY")[0]; } }
 
-        public static string SmartyStreetsAuthId { get { return "YOUR_SMARTYSTREETS_AUTH_ID"; } }
-        public static string SmartyStreetsAuthToken { get { return "YOUR_SMARTYSTREETS_AUTH_TOKEN"; } }
+        public static string SmartyStreetsAuthId { get { return SiteParameters.GetSiteParameterValue(0, "SmartyStreetsAuthId", "YOUR_SMARTYSTREETS_AUTH_ID")[0]; } }
+        public static string SmartyStreetsAuthToken { get { return SiteParameters.GetSiteParameterValue(0, "SmartyStreetsAuthToken", "YOUR_SMARTYSTREETS_AUTH_TOKEN")[0]; } }
 
         public MappingDataThreadManagement()
         {
@@ -115,7 +115,7 @@ namespace WELRITRO.BL.Data.Mapping
             string apikey = HereApiKey;
             string at = string.Format("{0},{1}", p.Lat, p.Lng);
 
-            string ARCHUrl = string.Format("https://revgeocode.search.hereapi.com/v1/revgeocode?at={0}&lang=en-US&apiKey={1}",
+            string ARCHUrl = string.Format(SiteParameters.GetSiteParameterValue(0, "HereRevGeocodeUrl", "https://revgeocode.search.hereapi.com")[0] + "/v1/revgeocode?at={0}&lang=en-US&apiKey={1}",
                                           WebUtility.UrlEncode(at), WebUtility.UrlEncode(apikey));
             string webResults = WelritroWebResults.GetWebResults(ARCHUrl, new WebProxy());
 
@@ -182,7 +182,7 @@ namespace WELRITRO.BL.Data.Mapping
             string at = string.Format("{0},{1}", p.Lat, p.Lng);
             string q = string.Format("{0}", text);
 
-            string POIUrl = string.Format("https://places.api.here.com/places/v1/discover/search?app_id={0}&app_code={1}&at={2}&q={3}",
+            string POIUrl = string.Format(SiteParameters.GetSiteParameterValue(0, "HerePlacesUrl", "https://places.api.here.com")[0] + "/places/v1/discover/search?app_id={0}&app_code={1}&at={2}&q={3}",
                                           WebUtility.UrlEncode(app_id), WebUtility.UrlEncode(app_code), WebUtility.UrlEncode(at), WebUtility.UrlEncode(q));
             string webResults = WelritroWebResults.GetWebResults(POIUrl, new WebProxy());
 

@@ -53,7 +53,7 @@ namespace WELRITRO.BL.Data.Weather
 			// While the network is reported down, no request is made and no response is raised.
 			if (!PingStatusOK) return;
 			var url = "";
-			url = "http://dataservice.accuweather.com/locations/v1/cities/search?apikey=YOUR_API_KEY&q=!CITY!%2C!ST!&details=false";
+			url = SiteParameters.GetSiteParameterValue(0, "WeatherServiceUrl", "http://dataservice.accuweather.com")[0] + "/locations/v1/cities/search?apikey=" + SiteParameters.GetSiteParameterValue(0, "WeatherApiKey", "YOUR_API_KEY")[0] + "&q=!CITY!%2C!ST!&details=false";
 			// City and state are inserted without URL encoding, so spaces or symbols pass straight
 			// into the query.
 			url = url.Replace("!ST!", e.State);
@@ -96,7 +96,7 @@ namespace WELRITRO.BL.Data.Weather
 					{
 						//go get the weather
 
-						var url2 = "http://dataservice.accuweather.com/currentconditions/v1/" + locationKey + "?apikey=YOUR_API_KEY&details=true";
+						var url2 = SiteParameters.GetSiteParameterValue(0, "WeatherServiceUrl", "http://dataservice.accuweather.com")[0] + "/currentconditions/v1/" + locationKey + "?apikey=" + SiteParameters.GetSiteParameterValue(0, "WeatherApiKey", "YOUR_API_KEY")[0] + "&details=true";
 						string raw2 = GetWebPage(url2, new WebProxy());
 						if (!string.IsNullOrEmpty(raw2))
 						{
