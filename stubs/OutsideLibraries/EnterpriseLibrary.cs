@@ -46,7 +46,7 @@ namespace Microsoft.Practices.EnterpriseLibrary.Data
 			AddParameter(command, name, dbType, ParameterDirection.Input, null);
 		}
 
-		/// <summary>Adds an input parameter. The value is passed on as given (DBNull.Value for SQL NULL).</summary>
+		/// <summary>Adds an input parameter. A null value is sent as SQL NULL (DBNull.Value).</summary>
 		public void AddInParameter(DbCommand command, string name, DbType dbType, object value)
 		{
 			AddParameter(command, name, dbType, ParameterDirection.Input, value);
@@ -175,7 +175,7 @@ namespace Microsoft.Practices.EnterpriseLibrary.Data
 			parameter.ParameterName = BuildParameterName(name);
 			parameter.DbType = dbType;
 			parameter.Direction = direction;
-			parameter.Value = value;
+			parameter.Value = value ?? DBNull.Value;
 			command.Parameters.Add(parameter);
 			return parameter;
 		}
