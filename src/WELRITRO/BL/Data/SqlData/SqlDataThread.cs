@@ -2537,12 +2537,15 @@ namespace WELRITRO.BL.Data.SqlData
 		/// For example, int gives Int, bool gives Bit and DateTime gives DateTime. String is
 		/// handled first because it has no parameterless constructor. Nullable&lt;T&gt; is
 		/// unwrapped because a default Nullable boxes to null, which carries no type. Other types
-		/// with no parameterless constructor, such as byte[], make CreateInstance throw.
+		/// with no parameterless constructor make CreateInstance throw; byte[], which has none, is
+		/// taken before that as VarBinary.
 		/// </summary>
 		public static SqlDbType GetSqlType(Type type)
 		{
 			if (type == typeof(String))
 				return SqlDbType.NVarChar;
+			if (type == typeof(byte[]))
+				return SqlDbType.VarBinary;
 
 			if (type.IsGenericType && type.GetGenericTypeDefinition() == typeof(Nullable<>))
 				type = Nullable.GetUnderlyingType(type);
