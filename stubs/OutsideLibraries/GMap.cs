@@ -2,11 +2,12 @@
 // Google's geocoder cannot be reached from this build, so GetPoint answers from the addresses of
 // stubs/WebServices/Addresses.txt (linked in as a resource), a plain stand-in for the geocoder.
 using System.Linq;
+using System.Text.RegularExpressions;
 using WebServicesStandIn;
 
 namespace GMap.NET
 {
-	public enum AccessMode { ServerOnly, ServerAndCache, CacheOnly }
+	public enum AccessMode { ServerAndCache }
 
 	/// <summary>The outcome of a geocoder request.</summary>
 	public enum GeoCoderStatusCode
@@ -15,8 +16,6 @@ namespace GMap.NET
 		Unknow,
 		/// <summary>A point was found.</summary>
 		G_GEO_SUCCESS,
-		/// <summary>The geocoding service could not be reached or failed; no point was found.</summary>
-		G_GEO_SERVER_ERROR,
 		/// <summary>No point matches the address.</summary>
 		G_GEO_UNKNOWN_ADDRESS,
 	}
@@ -56,11 +55,12 @@ namespace GMap.NET.MapProviders
 		/// <summary>
 		/// Geocodes keywords (an address such as "100 N Charles St, Baltimore MD"): the position of
 		/// the first address of the data whose house number, street and city begin the keywords, with
-		/// G_GEO_SUCCESS; null with G_GEO_UNKNOWN_ADDRESS when none does.
+		/// G_GEO_SUCCESS; null with G_GEO_UNKNOWN_ADDRESS when none does. A '#' unit up to the next
+		/// comma is left out, so an apartment gives its building.
 		/// </summary>
 		public PointLatLng? GetPoint(string keywords, out GeoCoderStatusCode status)
 		{
-			string words = Addresses.Words(keywords) + " ";
+			string words = Addresses.Words(Regex.Replace(keywords ?? "", "#[^,]*", " ")) + " ";
 			Address found = Addresses.All.FirstOrDefault(a => words.StartsWith(Addresses.Words(a.Line + " " + a.City) + " "));
 			status = found == null ? GeoCoderStatusCode.G_GEO_UNKNOWN_ADDRESS : GeoCoderStatusCode.G_GEO_SUCCESS;
 			return found == null ? (PointLatLng?)null : new PointLatLng(found.Lat, found.Lng);

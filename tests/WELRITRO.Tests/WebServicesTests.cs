@@ -115,12 +115,19 @@ namespace WELRITRO.Tests
 		}
 
 		[Fact]
-		public void NotificationMapTextOfAnAddressTheGeocoderFindsIsItsPosition()
+		public void NotificationMapTextIsTheStoredOrTheGeocodedPosition()
 		{
 			IncidentNotificationMessage message = new IncidentNotificationMessage(false);
 			message.DetermineMapText("56 W Main St", "Westminster", "MD", "21157");
 			Assert.Contains("maps.google.com/maps?q=N39.5753+W76.996", message.GetFullBody());
 			Assert.Equal(-76.996, db.Scalar("select Lng from PositionRecord where location = @p0 and Lat = @p1", "56 W Main St, Westminster MD", 39.5753));
+
+			// An address the geocoder doesn't know takes its stored position, and is not stored again.
+			db.Scalar("insert into PositionRecord (location, Lat, Lng) values (@p0, 39.3, -76.6)", "7 Cache Test Rd, Baltimore MD");
+			message = new IncidentNotificationMessage(false);
+			message.DetermineMapText("7 Cache Test Rd", "Baltimore", "MD", "21201");
+			Assert.Contains("maps.google.com/maps?q=N39.3+W76.6", message.GetFullBody());
+			Assert.Equal(1, db.Scalar("select count(*) from PositionRecord where location = @p0", "7 Cache Test Rd, Baltimore MD"));
 		}
 	}
 }

@@ -154,11 +154,10 @@ namespace WELRITRO.BL.Data
                     if (SystemData.HasAnyRows(dataPositions, 0))
                     {
                         DataRow row = dataPositions.Tables[0].Rows[0];
+                        placeLocation = new PointLatLng((double)row["Lat"], (double)row["Lng"]);
                     }
                 }
 
-                // The database lookup above never sets placeLocation, so the geocoder always runs
-                // here.
                 if (!placeLocation.HasValue)
                 {
                     GeoCoderStatusCode status = GeoCoderStatusCode.Unknow;
