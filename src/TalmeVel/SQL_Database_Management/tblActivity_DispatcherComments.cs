@@ -58,8 +58,8 @@ namespace TalmeVel.SQL_Database_Management
             {
                   string sql = "";
 
-                  // Both cases build a statement, but only 102 is reached from the methods shown
-                  // here; ManageKeysAndIndices handles 1.3 instead.
+                  // Both cases build a statement: Execute reaches 102 and change number 103
+                  // reaches 103.
                   switch (majorVersion * 100 + minorVersion)
                   {
                         case 102:                           // Sets comment field to MAX type
@@ -118,8 +118,7 @@ namespace TalmeVel.SQL_Database_Management
 
                   int key = majorVersion * 100 + minorVersion;
 
-                  // Only key 101 builds a statement; other keys, including 103 sent from the
-                  // change-number path, just record the version.
+                  // Only key 101 builds a statement; other keys just record the version.
                   if (key == 101)                   // Adds index on activityID column
                         if (!TestKeyOrIndexExists(entityName, "IX_Activity_DispatcherComments_1"))
                               sql = "CREATE NONCLUSTERED INDEX IX_Activity_DispatcherComments_1 ON " + entityName + "(ActivityID)";

@@ -133,13 +133,11 @@ namespace WELRITRO.Common
 	{
 		public string comment;
 		public DateTime time;
-		public string userInitials;
 
 		public AutomaticCommentEventArgs(string comment, DateTime time, string userInitials)
 		{
 			this.comment = comment;
 			this.time = time;
-			this.userInitials = userInitials;
 		}
 	}
 

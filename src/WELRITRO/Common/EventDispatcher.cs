@@ -4,8 +4,9 @@ namespace WELRITRO.Common
 {
 	/// <summary>
 	/// Static hub through which parts of the program raise and receive events without references to
-	/// each other. Each event has its own Subscribe, UnSubscribe and Trigger method; the events are
-	/// private, so outside code can only attach, detach or fire through these methods. Handlers run
+	/// each other. Each event has those of its Subscribe, UnSubscribe and Trigger methods that the
+	/// program calls; the events are private, so outside code can only attach, detach or fire through
+	/// these methods. Handlers run
 	/// synchronously on the thread that triggers, in the order they subscribed, and stay attached
 	/// until they are unsubscribed. Triggering with no subscribers does nothing.
 	/// </summary>
@@ -44,42 +45,22 @@ namespace WELRITRO.Common
 		/// <summary>
 		/// An error that belongs to one department; ErrorLogEventCatcher stores it in that department's log.
 		/// </summary>
-		public static void TriggerFdSpecificError(object sender, EventArgsFdSpecificError e)
-		{
-			subscribedForFdSpecificError?.Invoke(sender, e);
-		}
 		public static void SubscribeFdSpecificError(EventHandler<EventArgsFdSpecificError> fnDelegate)
 		{
 			subscribedForFdSpecificError += fnDelegate;
-		}
-		public static void UnSubscribeFdSpecificError(EventHandler<EventArgsFdSpecificError> fnDelegate)
-		{
-			subscribedForFdSpecificError -= fnDelegate;
 		}
 
 		/// <summary>
 		/// Sending to ESO failed; DeveloperMessage mails the text to support.
 		/// </summary>
-		public static void TriggerESOFailed(object sender, EventArgsESOFailed e)
-		{
-			subscribedForESOFailed?.Invoke(sender, e);
-		}
 		public static void SubscribeESOFailed(EventHandler<EventArgsESOFailed> fnDelegate)
 		{
 			subscribedForESOFailed += fnDelegate;
-		}
-		public static void UnSubscribeESOFailed(EventHandler<EventArgsESOFailed> fnDelegate)
-		{
-			subscribedForESOFailed -= fnDelegate;
 		}
 
 		/// <summary>
 		/// The network ping status changed; the mail and weather code stop going out while it is not OK.
 		/// </summary>
-		public static void TriggerPingStatusChanged(object sender, EventArgsPingStatusChanged e)
-		{
-			subscribedForPingStatusChanged?.Invoke(sender, e);
-		}
 		public static void SubscribePingStatusChanged(EventHandler<EventArgsPingStatusChanged> fnDelegate)
 		{
 			subscribedForPingStatusChanged += fnDelegate;
@@ -99,10 +80,6 @@ namespace WELRITRO.Common
 		public static void SubscribeForWeatherRequests(EventHandler<EventArgsWeatherRequest> fnDelegate)
 		{
 			subscribedForWeatherRequests += fnDelegate;
-		}
-		public static void UnSubscribeForWeatherRequests(EventHandler<EventArgsWeatherRequest> fnDelegate)
-		{
-			subscribedForWeatherRequests -= fnDelegate;
 		}
 
 		/// <summary>
@@ -128,14 +105,6 @@ namespace WELRITRO.Common
 		{
 			subscribedForHintFileConnection?.Invoke(sender, e);
 		}
-		public static void SubscribeHintFileConnection(EventHandler<EventArgsHintFileConnection> fnDelegate)
-		{
-			subscribedForHintFileConnection += fnDelegate;
-		}
-		public static void UnSubscribeHintFileConnection(EventHandler<EventArgsHintFileConnection> fnDelegate)
-		{
-			subscribedForHintFileConnection -= fnDelegate;
-		}
 
 		/// <summary>
 		/// A comment the program adds to a run by itself.
@@ -143,14 +112,6 @@ namespace WELRITRO.Common
 		public static void TriggerAutomaticComments(object sender, AutomaticCommentEventArgs e)
 		{
 			subscribedForAutomaticComments?.Invoke(sender, e);
-		}
-		public static void SubscribeAutomaticComments(EventHandler<AutomaticCommentEventArgs> fnDelegate)
-		{
-			subscribedForAutomaticComments += fnDelegate;
-		}
-		public static void UnSubscribeAutomaticComments(EventHandler<AutomaticCommentEventArgs> fnDelegate)
-		{
-			subscribedForAutomaticComments -= fnDelegate;
 		}
 
 		/// <summary>
@@ -160,14 +121,6 @@ namespace WELRITRO.Common
 		{
 			subscribedForRemoveAutomaticComments?.Invoke(sender, e);
 		}
-		public static void SubscribeRemoveAutomaticComments(EventHandler<AutomaticCommentEventArgs> fnDelegate)
-		{
-			subscribedForRemoveAutomaticComments += fnDelegate;
-		}
-		public static void UnSubscribeRemoveAutomaticComments(EventHandler<AutomaticCommentEventArgs> fnDelegate)
-		{
-			subscribedForRemoveAutomaticComments -= fnDelegate;
-		}
 
 		/// <summary>
 		/// A run was refreshed from the database; the run information shown for it must be read again.
@@ -175,14 +128,6 @@ namespace WELRITRO.Common
 		public static void TriggerRunInformationMustRereadDataEvent(object sender, QuickUpdatesProcessed e)
 		{
 			subscribedForRunInformationMustRereadData?.Invoke(sender, e);
-		}
-		public static void SubscribeRunInformationMustRereadDataEvent(EventHandler<QuickUpdatesProcessed> fnDelegate)
-		{
-			subscribedForRunInformationMustRereadData += fnDelegate;
-		}
-		public static void UnSubscribeRunInformationMustRereadDataEvent(EventHandler<QuickUpdatesProcessed> fnDelegate)
-		{
-			subscribedForRunInformationMustRereadData -= fnDelegate;
 		}
 
 		/// <summary>
@@ -192,14 +137,6 @@ namespace WELRITRO.Common
 		{
 			subscribedForRunSupportMustRereadData?.Invoke(sender, e);
 		}
-		public static void SubscribeRunSupportMustRereadDataEvent(EventHandler<QuickUpdatesProcessed> fnDelegate)
-		{
-			subscribedForRunSupportMustRereadData += fnDelegate;
-		}
-		public static void UnSubscribeRunSupportMustRereadDataEvent(EventHandler<QuickUpdatesProcessed> fnDelegate)
-		{
-			subscribedForRunSupportMustRereadData -= fnDelegate;
-		}
 
 		/// <summary>
 		/// Creating a run on the database is being tried again.
@@ -208,14 +145,6 @@ namespace WELRITRO.Common
 		{
 			subscribedForCreateCall?.Invoke(sender, e);
 		}
-		public static void SubscribeCreateCallEvent(EventHandler<CreateCallEventArgs> fnDelegate)
-		{
-			subscribedForCreateCall += fnDelegate;
-		}
-		public static void UnSubscribeCreateCallEvent(EventHandler<CreateCallEventArgs> fnDelegate)
-		{
-			subscribedForCreateCall -= fnDelegate;
-		}
 
 		/// <summary>
 		/// A run that background updates must leave alone.
@@ -223,14 +152,6 @@ namespace WELRITRO.Common
 		public static void TriggerIncidentsToNotUpdate(object sender, IncidentToNotUpdateEventArgs e)
 		{
 			subscribedForIncidentsToNotUpdate?.Invoke(sender, e);
-		}
-		public static void SubscribeIncidentsToNotUpdate(EventHandler<IncidentToNotUpdateEventArgs> fnDelegate)
-		{
-			subscribedForIncidentsToNotUpdate += fnDelegate;
-		}
-		public static void UnSubscribeIncidentsToNotUpdate(EventHandler<IncidentToNotUpdateEventArgs> fnDelegate)
-		{
-			subscribedForIncidentsToNotUpdate -= fnDelegate;
 		}
 	}
 }

@@ -51,8 +51,6 @@ namespace SqlServerStandIn
 			this.db = db; this.results = results;
 		}
 
-		public Database Db { get { return db; } }
-
 		// ---------- transactions ----------
 		void OnUndo(Action a) { if (tranCount > 0) undo.Add(a); }
 

@@ -24,7 +24,6 @@ namespace SqlServerStandIn
 		public static readonly SqlType DateTime = new SqlType("datetime");
 		public static readonly SqlType NVarChar = new SqlType("nvarchar", 4000);
 		public static readonly SqlType NVarCharMax = new SqlType("nvarchar", -1);
-		public static readonly SqlType VarChar = new SqlType("varchar", 8000);
 		public static readonly SqlType VarBinaryMax = new SqlType("varbinary", -1);
 		public static readonly SqlType Guid = new SqlType("uniqueidentifier");
 		public static readonly SqlType Decimal = new SqlType("decimal", 0, 38, 10);

@@ -717,7 +717,7 @@ namespace WELRITRO.BL.Data
 			}
 
 		/// <summary>
-		/// Loops over every NotificationMessageType from BaseMessage to FinalMessage inclusive.
+		/// Loops over every NotificationMessageType from BaseMessage to FullMessage inclusive.
 		/// This depends on those enum values being contiguous and ordered.
 		/// </summary>
 		private static void GenerateNotificationMessages(int desiredFdNum, IncidentNotificationMessage notification)
