@@ -35,6 +35,8 @@ namespace WELRITRO.BL.Data.Reports
         // The first row of each page laid out so far, for the page bounds in layoutBounds.
         private List<int> pageStarts;
         private Rectangle layoutBounds;
+        // Points left blank at the right of each cell, inside its column, so neighbours stay apart.
+        private const float cellGap = 4f;
 
         /// <summary>
         /// documentName heads every page and documentTitle names the print job. The cells are written
@@ -78,7 +80,17 @@ namespace WELRITRO.BL.Data.Reports
                     Rectangle m = e.MarginBounds;
                     e.HasMorePages = RenderPage(e.Graphics, new Rectangle(m.X * 72 / 100, m.Y * 72 / 100, m.Width * 72 / 100, m.Height * 72 / 100), page++);
                 };
-                document.DefaultPageSettings.Landscape = true;
+                // Under Mono a landscape job reaches CUPS as a portrait page with a landscape option,
+                // and CUPS turns the pages after the first: there the paper itself lies landscape.
+                PageSettings settings = document.DefaultPageSettings;
+                if (Type.GetType("Mono.Runtime") == null)
+                {
+                    settings.Landscape = true;
+                }
+                else
+                {
+                    settings.PaperSize = new PaperSize(settings.PaperSize.PaperName, settings.PaperSize.Height, settings.PaperSize.Width);
+                }
                 document.Print();
             }
         }
@@ -186,7 +198,7 @@ namespace WELRITRO.BL.Data.Reports
             float height = font.GetHeight(g);
             for (int i = 0; i < cells.Length; i++)
             {
-                height = Math.Max(height, g.MeasureString(cells[i], font, Math.Max(1, (int)width[i])).Height);
+                height = Math.Max(height, g.MeasureString(cells[i], font, Math.Max(1, (int)(width[i] - cellGap))).Height);
             }
             return height;
         }
@@ -202,7 +214,7 @@ namespace WELRITRO.BL.Data.Reports
             {
                 using (StringFormat format = new StringFormat(StringFormatFlags.NoClip) { Alignment = printGuide.IsRightAligned(index[i]) ? StringAlignment.Far : StringAlignment.Near })
                 {
-                    g.DrawString(cells[i], font, Brushes.Black, new RectangleF(x, top, width[i], height), format);
+                    g.DrawString(cells[i], font, Brushes.Black, new RectangleF(x, top, Math.Max(1, width[i] - cellGap), height), format);
                 }
                 x += width[i];
             }
