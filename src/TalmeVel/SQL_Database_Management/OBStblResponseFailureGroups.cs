@@ -52,7 +52,7 @@ namespace TalmeVel.SQL_Database_Management
 			int testVer = majorVersion * 100 + minorVersion;
 			// The key is added only when it is not already there, so a rerun does not fail on a
 			// duplicate constraint.
-			if (testVer == 105 && !TestKeyOrIndexExists(entityName, "PK_ResponseFailureGroups"))
+			if (testVer == 101 && !TestKeyOrIndexExists(entityName, "PK_ResponseFailureGroups"))
 			{
 				cmd = "ALTER TABLE " + entityName + " ADD CONSTRAINT PK_ResponseFailureGroups PRIMARY KEY CLUSTERED (idx)";
 			}
