@@ -104,11 +104,11 @@ namespace TalmeVel.SQL_Database_Management
 
 			this.FillRoutinesTable(true);
 
-			// Version 2.11 must match the arguments passed to InstallRoutine, or the check and the
+			// Version 2.12 must match the arguments passed to InstallRoutine, or the check and the
 			// recorded version drift apart and the procedure is reinstalled on every run.
-			if (!CheckForUpdate(entityType, entityName, 2, 11))
+			if (!CheckForUpdate(entityType, entityName, 2, 12))
 			{
-				InstallRoutine(2, 11);
+				InstallRoutine(2, 12);
 			}
 		}
 
@@ -127,7 +127,7 @@ namespace TalmeVel.SQL_Database_Management
 			string doGenerate = GetGenerateMethod(entityType, entityName);
 			// Installs UpdateActivityVehicle. The body takes the 'VehicleTblUpdate' app lock with
 			// a 35-second timeout. A return of -1, -2 or -3 (timeout, cancel, deadlock) rolls back
-			// and returns without writing or logging anything, so the caller sees no error.
+			// and raises an error without writing or logging anything, so the caller sees the failure.
 			string query = doGenerate + " " + entityType + " [dbo].[" + entityName + @"]
 					@EventID integer,
 					@VehicleID nchar(10),
@@ -156,6 +156,8 @@ namespace TalmeVel.SQL_Database_Management
 					if @result in (-3, -2, -1)
 					begin
 						rollback transaction
+						raiserror('Unable to acquire VehicleTblUpdate lock', 16, 1)
+						return
 					end
 					else
 					begin	
@@ -213,7 +215,7 @@ namespace TalmeVel.SQL_Database_Management
 				END
 				 ";
 
-			// SetVersionInfo must follow the install so the next CheckForUpdate sees 2.11 and
+			// SetVersionInfo must follow the install so the next CheckForUpdate sees 2.12 and
 			// skips the reinstall.
 			ExecuteNonQuery(query, "InstallRoutine");
 			SetVersionInfo(entityType, entityName, majorVersion, minorVersion);
@@ -423,11 +425,11 @@ namespace TalmeVel.SQL_Database_Management
 
             this.FillRoutinesTable(true);
 
-            // Version 7.26 is passed both to the check and to the install so that the stored
+            // Version 7.27 is passed both to the check and to the install so that the stored
             // version matches what was just installed.
-            if (!CheckForUpdate(entityType, entityName, 7, 26))
+            if (!CheckForUpdate(entityType, entityName, 7, 27))
             {
-                InstallRoutine(7, 26);
+                InstallRoutine(7, 27);
             }
         }
 
@@ -571,7 +573,7 @@ namespace TalmeVel.SQL_Database_Management
 						runValue int
 					)
 	
-					insert into @runNums(runNumber) select runNumber from Activity where YEAR(ActivityAlarmTime) = YEAR(@runTime)
+					insert into @runNums(runNumber) select runNumber from Activity where YEAR(ActivityAlarmTime) = YEAR(getdate())
 	
 					declare @year int
 					select @year = datepart(yy, getdate()) % 100
