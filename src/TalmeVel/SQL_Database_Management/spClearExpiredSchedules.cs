@@ -20,10 +20,10 @@ namespace TalmeVel.SQL_Database_Management
             this.Prepare(conn, false);
             this.FillRoutinesTable(true);
 
-            // Reinstalls only when the stored version is not 1.2.
-            if (this.CheckForUpdate(entityType, entityName, 1, 2) == false)
+            // Reinstalls only when the stored version is not 1.3.
+            if (this.CheckForUpdate(entityType, entityName, 1, 3) == false)
             {
-                InstallRoutine(1, 2);
+                InstallRoutine(1, 3);
             }
         }
 
@@ -76,8 +76,8 @@ namespace TalmeVel.SQL_Database_Management
 						declare @time Time
 						declare @runOnce bit
 						select @endDate = endDate, @startDate = startdate, @time = timeofday, @runOnce = RunOnce from @calls where idx = @ctr
-						select @startDate = @startDate + @time
-						select @endDate = @endDate + @time
+						select @startDate = @startDate + cast(@time as DateTime)
+						select @endDate = @endDate + cast(@time as DateTime)
 						if (@runOnce = 1)
 							select @endDate = @startDate
 						update @calls set startDate = @startDate, endDate = @endDate where idx = @ctr

@@ -1188,6 +1188,13 @@ namespace SqlServerStandIn
 					if (AcceptOp(",")) f.Args.Add(Expression());
 					ExpectOp(")");
 					return f;
+				case "cast":
+					if (f.Schema != null) break;
+					f.Name = "convert";
+					f.Args.Add(Expression()); ExpectKw("as");
+					f.CastType = CastType();
+					ExpectOp(")");
+					return f;
 				case "dateadd": case "datediff": case "datepart":
 					if (f.Schema != null) break;
 					if ((Cur.Kind == TokKind.Ident || Cur.Kind == TokKind.String) && DateParts.Contains(Cur.Text)) f.DatePart = NormalizeDatePart(toks[p++].Text);

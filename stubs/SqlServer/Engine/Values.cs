@@ -274,6 +274,7 @@ namespace SqlServerStandIn
 							else if (!TryParseDate((string)v, out dt)) throw ConvFail(v, t);
 						}
 						else if (IsNumeric(v) && !(v is bool)) dt = new DateTime(1900, 1, 1).AddDays(ToDouble(v));
+						else if (v is TimeSpan) dt = new DateTime(1900, 1, 1) + (TimeSpan)v;
 						else throw ConvFail(v, t);
 						if (t.Name == "date") dt = dt.Date;
 						else if (t.Name == "datetime") dt = RoundDateTime(dt);
@@ -472,6 +473,8 @@ namespace SqlServerStandIn
 				var x = (byte[])a; var y = (byte[])b; var r = new byte[x.Length + y.Length];
 				Array.Copy(x, r, x.Length); Array.Copy(y, 0, r, x.Length, y.Length); return r;
 			}
+			if (a is TimeSpan || b is TimeSpan)
+				throw new SqlErrorException(402, 16, "The data types " + SqlType.OfValue(a).Name + " and " + SqlType.OfValue(b).Name + " are incompatible in the " + OpName(op) + " operator.");
 			if (a is DateTime || b is DateTime)
 			{
 				if (a is DateTime && b is DateTime)
