@@ -20,11 +20,11 @@ namespace TalmeVel.SQL_Database_Management
             this.Prepare(conn, false);
             this.FillRoutinesTable(true);
 
-            // Version 5.26 is the target; raising it is what pushes a new body to existing
+            // Version 5.27 is the target; raising it is what pushes a new body to existing
             // databases.
-            if (this.CheckForUpdate(entityType, entityName, 5, 26) == false)
+            if (this.CheckForUpdate(entityType, entityName, 5, 27) == false)
             {
-                InstallRoutine(5, 26);
+                InstallRoutine(5, 27);
             }
         }
 
@@ -37,7 +37,7 @@ namespace TalmeVel.SQL_Database_Management
         private void InstallRoutine(int majorVersion, int minorVersion)
         {
             string drop = GetGenerateMethod(entityType, entityName);
-            // The new event's id is taken as MAX(idx) after the insert, and leftover comments,
+            // The new event's id is taken as SCOPE_IDENTITY() after the insert, and leftover comments,
             // patient data and ReactData with that id are cleared first. The run counter restarts
             // at 1 when the calendar year differs from RunNumberYear. The number is prefix +
             // two-digit year + '-' + the counter padded with zeros, cut to RunNumberDigits; for
@@ -81,7 +81,7 @@ namespace TalmeVel.SQL_Database_Management
 
 				insert into Activity (ActivityType, LocationName, ActivityAddress, ActivityZip, ActivityCity, ActivityState, ActivityReason, ActivityAlarmTime, KnoxBoxLoc, CallbackNum, KeyHolder, newsPaperDesc, notificationMethod, eLoc, eAddress, eCity, eState, eZip, ePhone, PageMethod, DispatchLocation, DispatchTime)
 					values ( @actType, @locationName, @address, @zip, @city, @state, @nature, @runTime, @knoxBox, @callBack, @keyHolder, @newsPaper, '', @eLoc, @eAddress, @eCity, @eState, @eZip, @ePhone, @PageMethod, @DispatchLocation, @DispatchTime)
-				select @eventID = max(idx) from Activity
+				select @eventID = SCOPE_IDENTITY()
 
 				delete from Activity_DispatcherComments where ActivityID = @eventID
 				insert into Activity_DispatcherComments (ActivityID, Comment) values (@eventID, @comment)

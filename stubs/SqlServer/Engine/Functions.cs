@@ -35,6 +35,7 @@ namespace SqlServerStandIn
 			{
 				case "getdate": return Values.RoundDateTime(DateTime.Now);
 				case "getutcdate": return Values.RoundDateTime(DateTime.UtcNow);
+				case "scope_identity": ArgCount(fx, 0, 0); return env.Frame.ScopeIdentity;
 				case "isnull": ArgCount(fx, 2, 2); { object a = Arg(fx, 0, env); if (a != null) return a; if (IsNullLiteral(fx.Args[0])) return Arg(fx, 1, env); Column bc; return Values.ConvertTo(Arg(fx, 1, env), TypeOf(fx.Args[0], env, out bc)); }
 				case "coalesce": foreach (var a in fx.Args) { object v = Eval(a, env); if (v != null) return v; } return null;
 				case "convert":
@@ -264,6 +265,7 @@ namespace SqlServerStandIn
 				case "count": return SqlType.Int;
 				case "min": case "max": { var t = argType(0); if (fx.Args.Count == 1) TypeOf(fx.Args[0], env, out baseCol); var b = baseCol; baseCol = b == null ? null : new Column { Name = b.Name, Type = b.Type, Nullable = true }; return t; }
 				case "getdate": case "getutcdate": return SqlType.DateTime;
+				case "scope_identity": return new SqlType("numeric", 0, 38, 0);
 				case "dateadd": { var t = argType(1); return t.IsDate ? t : SqlType.DateTime; }
 				case "datediff": case "datepart": case "year": case "len": case "charindex": case "object_id": case "columnproperty":
 				case "error_severity": case "error_state":

@@ -17,6 +17,7 @@ namespace SqlServerStandIn
 		public Table Inserted, Deleted;  // trigger pseudo tables
 		public object ReturnValue;
 		public string GotoLabel;
+		public object ScopeIdentity;    // SCOPE_IDENTITY(): the last identity this scope inserted
 	}
 
 	internal enum Flow { Next, Break, Continue, Return, Goto }
@@ -517,7 +518,7 @@ namespace SqlServerStandIn
 			InsertRows(t, newRows);
 			if (idIx >= 0 && newRows.Count > 0 && !t.IsVariable)
 			{
-				lastIdentity = Convert.ToDecimal(newRows[newRows.Count - 1][idIx]);
+				lastIdentity = f.ScopeIdentity = Convert.ToDecimal(newRows[newRows.Count - 1][idIx]);
 			}
 			rowCount = newRows.Count;
 			AddResult(null, newRows.Count);
