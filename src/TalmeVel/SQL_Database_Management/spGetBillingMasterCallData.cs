@@ -25,10 +25,10 @@ namespace TalmeVel.SQL_Database_Management
 
 			FillRoutinesTable(true);
 
-			// The 1.10 pair is the installed-version check; it must change together with the SQL
+			// The 1.11 pair is the installed-version check; it must change together with the SQL
 			// body for an alteration to be applied.
-			if (!CheckForUpdate(entityType, entityName, 1, 10))
-				this.InstallRoutine(1, 10);
+			if (!CheckForUpdate(entityType, entityName, 1, 11))
+				this.InstallRoutine(1, 11);
 		}
 
 		public override void Execute(SqlConnection conn, bool isPrimary, int changeNumber)
@@ -129,8 +129,8 @@ namespace TalmeVel.SQL_Database_Management
 					";
 
 			// Unlike the department procedure, @ptNames is not cleared here and @idx1 starts at 0,
-			// so this relies on there being only one call row. A null name leaves @ptName
-			// unchanged because the select assigns nothing when ptName makes the sum null.
+			// so this relies on there being only one call row. A null name is treated as empty
+			// so that it cannot make @ptName null.
 			nonquery += @"
 								from 
 									PatientInfo b where ActivityIdx = @activityIdx
@@ -144,7 +144,7 @@ namespace TalmeVel.SQL_Database_Management
 								while (@idx1 < @limit1)
 								begin
 									select @idx1 = @idx1 + 1
-									select @ptName = @ptName + ptName + char(13) from @ptNames where idx = @idx1
+									select @ptName = @ptName + isnull(ptName, '') + char(13) from @ptNames where idx = @idx1
 								end
 								update @callIndices 
 									set PatientName = LTRIM(RTRIM(@ptName)) where recIdx = @ctr
