@@ -119,18 +119,18 @@ namespace TalmeVel.SQL_Database_Management
 									select 
 						";
 
-			// Each part of the name is decrypted separately and joined with single spaces. If any
-			// part is null, + makes the whole name null.
+			// Each part of the name is decrypted separately and joined with single spaces. A null
+			// middle initial is skipped; if the first or last name is null, + makes the whole name null.
 			if (UsesEncryption())
 			{
 				sql = sql + @"
-										@ptName = convert(nvarchar(200), DECRYPTBYKEY(b.FirstName)) + ' ' + convert(nvarchar(200), DECRYPTBYKEY(b.MiddleInitial)) + ' ' + convert(nvarchar(200), DECRYPTBYKEY(b.LastName))
+										@ptName = convert(nvarchar(200), DECRYPTBYKEY(b.FirstName)) + ' ' + coalesce(convert(nvarchar(200), DECRYPTBYKEY(b.MiddleInitial)) + ' ', '') + convert(nvarchar(200), DECRYPTBYKEY(b.LastName))
 						";
 			}
 			else
 			{
 				sql = sql + @"
-										@ptName = convert(nvarchar(200), b.FirstName) + ' ' + convert(nvarchar(200), b.MiddleInitial) + ' ' + convert(nvarchar(200), b.LastName)
+										@ptName = convert(nvarchar(200), b.FirstName) + ' ' + coalesce(convert(nvarchar(200), b.MiddleInitial) + ' ', '') + convert(nvarchar(200), b.LastName)
 						";
 			}
 
@@ -187,13 +187,13 @@ namespace TalmeVel.SQL_Database_Management
 			if (UsesEncryption())
 			{
 				sql = sql + @"
-										@ptName = convert(nvarchar(200), DECRYPTBYKEY(b.FirstName)) + ' ' + convert(nvarchar(200), DECRYPTBYKEY(b.MiddleInitial)) + ' ' + convert(nvarchar(200), DECRYPTBYKEY(b.LastName))
+										@ptName = convert(nvarchar(200), DECRYPTBYKEY(b.FirstName)) + ' ' + coalesce(convert(nvarchar(200), DECRYPTBYKEY(b.MiddleInitial)) + ' ', '') + convert(nvarchar(200), DECRYPTBYKEY(b.LastName))
 						";
 			}
 			else
 			{
 				sql = sql + @"
-										@ptName = convert(nvarchar(200), b.FirstName) + ' ' + convert(nvarchar(200), b.MiddleInitial) + ' ' + convert(nvarchar(200), b.LastName)
+										@ptName = convert(nvarchar(200), b.FirstName) + ' ' + coalesce(convert(nvarchar(200), b.MiddleInitial) + ' ', '') + convert(nvarchar(200), b.LastName)
 						";
 			}
 
