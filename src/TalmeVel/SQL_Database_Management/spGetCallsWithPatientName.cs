@@ -26,9 +26,9 @@ namespace TalmeVel.SQL_Database_Management
 
             // The version pair passed here must match the one passed to InstallRoutine, since that
             // pair is what gets recorded after install and checked on the next run.
-            if (!CheckForUpdate(entityType, entityName, 1, 13))
+            if (!CheckForUpdate(entityType, entityName, 1, 14))
             {
-                InstallRoutine(1,13);
+                InstallRoutine(1,14);
             }
         }
 
@@ -199,7 +199,7 @@ namespace TalmeVel.SQL_Database_Management
 					select
 						idx,
 						LTRIM(RTRIM(RunNumber)) as 'RunNumber',
-						LTRIM(RTRIM(PatientFirstName)) + ' ' + LTRIM(RTRIM(PatientMI)) + ' ' + LTRIM(RTRIM(PatientLastName)) as 'PatientName',
+						LTRIM(RTRIM(PatientFirstName)) + ' ' + ISNULL(LTRIM(RTRIM(PatientMI)) + ' ', '') + LTRIM(RTRIM(PatientLastName)) as 'PatientName',
 						ActivityAlarmTime,
 						LTRIM(RTRIM(ActivityAddress)) as 'ActivityAddress',
 						LTRIM(RTRIM(ActivityReason)) as 'ActivityReason',
