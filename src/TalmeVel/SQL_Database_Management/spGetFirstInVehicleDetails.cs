@@ -20,15 +20,15 @@ namespace TalmeVel.SQL_Database_Management
         }
 
         /// <summary>
-        /// Reinstalls only when the stored version is not 1.12.
+        /// Reinstalls only when the stored version is not 1.13.
         /// </summary>
         public override void Execute(SqlConnection conn, bool isPrimary)
         {
             Prepare(conn, false);
             FillRoutinesTable(true);
-            if (!CheckForUpdate(entityType, entityName, 1, 12))
+            if (!CheckForUpdate(entityType, entityName, 1, 13))
             {
-                InstallRoutine(1, 12);
+                InstallRoutine(1, 13);
             }
         }
         public override void Execute(SqlConnection conn, bool isPrimary, int changeNumber)
@@ -46,9 +46,9 @@ namespace TalmeVel.SQL_Database_Management
             // Only vehicles with both enroute and on-scene times are kept, and on-scene times in
             // year 9999 are excluded. ResponseMinutes counts whole minute boundaries from the
             // alarm to on-scene; for example, an alarm at 10:00:50 and on-scene at 10:05:10 gives
-            // 5. The top(1) per run has no order by, so which row it returns depends on the
-            // identity order from the ordered insert, meaning the shortest alarm-to-scene time
-            // within the same alarm time. SupportAgencies is always returned as an empty string.
+            // 5. The top(1) per run returns the row with the earliest on-scene time, with ties
+            // broken by the identity order from the ordered insert.
+            // SupportAgencies is always returned as an empty string.
             // @fdNum is unused.
             string createRoutine = generateMethod + " " +  entityType + " [dbo].[" + entityName + "]\r\n" +
             @"					@fdNum as nvarchar(10),
@@ -147,7 +147,7 @@ namespace TalmeVel.SQL_Database_Management
 						select @count = @count + 1
 						declare @currentRun varchar(50)
 						select @currentRun = RunNumber from @list where lidx1 = @count
-						insert into @results select top(1) * from @data where RunNumber = @currentRun
+						insert into @results select top(1) * from @data where RunNumber = @currentRun order by [On-Scene] asc, lidx asc
 					end
 					select RunNumber, '' as 'SupportAgencies', ActivityAlarmTime, ActivityReason, ActivityAddress, ActivityCity, ActivityState, ActivityZip,
 							Vehicle, VehicleType, Enroute, [On-Scene], ResponseMinutes, idx, MasterCatalog, MasterIdx, DispatchTime
