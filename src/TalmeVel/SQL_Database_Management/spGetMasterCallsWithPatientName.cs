@@ -30,11 +30,11 @@ namespace TalmeVel.SQL_Database_Management
 			Prepare(conn, false);
 			FillRoutinesTable(true);
 			// The stored routine is reinstalled only when CheckForUpdate reports it is not already
-			// at version 1.10; raising these numbers is what pushes a changed body out to existing
+			// at version 1.11; raising these numbers is what pushes a changed body out to existing
 			// databases.
-			if (!CheckForUpdate(entityType, entityName, 1, 10))
+			if (!CheckForUpdate(entityType, entityName, 1, 11))
 			{
-				InstallRoutine(1, 10);
+				InstallRoutine(1, 11);
 			}
 		}
 		/// <summary>
@@ -137,23 +137,22 @@ namespace TalmeVel.SQL_Database_Management
 								if (exists(select * from PatientInfo where ActivityIdx = @activityIdx))
 								begin
 					";
-			// If any of the three decrypted parts is NULL, the concatenation is NULL under SQL
-			// Server's default settings, and the update then stores NULL instead of a partial
-			// name.
+			// Each of the three parts is replaced by an empty string when NULL, so a missing part
+			// still leaves a partial name rather than NULL.
 			if (UsesEncryption())
 			{
 				sql += @"
-									select @name = LTRIM(RTRIM(convert(nvarchar(200), DECRYPTBYKEY(b.FirstName)))) + ' ' +
-												  LTRIM(RTRIM(convert(nvarchar(200), DECRYPTBYKEY(b.MiddleInitial)))) + ' ' +
-												  LTRIM(RTRIM(convert(nvarchar(200), DECRYPTBYKEY(b.LastName))))
+									select @name = ISNULL(LTRIM(RTRIM(convert(nvarchar(200), DECRYPTBYKEY(b.FirstName)))), '') + ' ' +
+												  ISNULL(LTRIM(RTRIM(convert(nvarchar(200), DECRYPTBYKEY(b.MiddleInitial)))), '') + ' ' +
+												  ISNULL(LTRIM(RTRIM(convert(nvarchar(200), DECRYPTBYKEY(b.LastName)))), '')
 					";
 			}
 			else
 			{
 				sql += @"
-									select @name = LTRIM(RTRIM(convert(nvarchar(200), b.FirstName))) + ' ' +
-												  LTRIM(RTRIM(convert(nvarchar(200), b.MiddleInitial))) + ' ' +
-												  LTRIM(RTRIM(convert(nvarchar(200), b.LastName)))
+									select @name = ISNULL(LTRIM(RTRIM(convert(nvarchar(200), b.FirstName))), '') + ' ' +
+												  ISNULL(LTRIM(RTRIM(convert(nvarchar(200), b.MiddleInitial))), '') + ' ' +
+												  ISNULL(LTRIM(RTRIM(convert(nvarchar(200), b.LastName))), '')
 					";
 			}
 			// When no PatientInfo row exists, PatientName keeps the empty string set at insert
@@ -201,17 +200,17 @@ namespace TalmeVel.SQL_Database_Management
 			if (UsesEncryption())
 			{
 				sql += @"
-									select @name = LTRIM(RTRIM(convert(nvarchar(200), DECRYPTBYKEY(b.FirstName)))) + ' ' +
-												  LTRIM(RTRIM(convert(nvarchar(200), DECRYPTBYKEY(b.MiddleInitial)))) + ' ' +
-												  LTRIM(RTRIM(convert(nvarchar(200), DECRYPTBYKEY(b.LastName))))
+									select @name = ISNULL(LTRIM(RTRIM(convert(nvarchar(200), DECRYPTBYKEY(b.FirstName)))), '') + ' ' +
+												  ISNULL(LTRIM(RTRIM(convert(nvarchar(200), DECRYPTBYKEY(b.MiddleInitial)))), '') + ' ' +
+												  ISNULL(LTRIM(RTRIM(convert(nvarchar(200), DECRYPTBYKEY(b.LastName)))), '')
 					";
 			}
 			else
 			{
 				sql += @"
-									select @name = LTRIM(RTRIM(convert(nvarchar(200), b.FirstName))) + ' ' +
-												  LTRIM(RTRIM(convert(nvarchar(200), b.MiddleInitial))) + ' ' +
-												  LTRIM(RTRIM(convert(nvarchar(200), b.LastName)))
+									select @name = ISNULL(LTRIM(RTRIM(convert(nvarchar(200), b.FirstName))), '') + ' ' +
+												  ISNULL(LTRIM(RTRIM(convert(nvarchar(200), b.MiddleInitial))), '') + ' ' +
+												  ISNULL(LTRIM(RTRIM(convert(nvarchar(200), b.LastName))), '')
 					";
 			}
 			sql += @"
