@@ -12,7 +12,7 @@ namespace TalmeVel.SQL_Database_Management
 {
 	/// <summary>
 	/// Installs the GetTraumaCallPatients procedure when the database records a version older than
-	/// 1.6, returning one summary row per activity with patient name, type and transport folded
+	/// 1.7, returning one summary row per activity with patient name, type and transport folded
 	/// into multi-line text columns.
 	/// </summary>
 	internal class spGetTraumaCallPatients : SqlDbMgmt
@@ -31,9 +31,9 @@ namespace TalmeVel.SQL_Database_Management
 
 			// The version numbers passed here and to InstallRoutine must match, or the install
 			// repeats on every run or never reruns.
-			if (!CheckForUpdate(entityType, entityName, 1, 6))
+			if (!CheckForUpdate(entityType, entityName, 1, 7))
 			{
-				InstallRoutine(1, 6);
+				InstallRoutine(1, 7);
 			}
 		}
 
@@ -265,7 +265,7 @@ namespace TalmeVel.SQL_Database_Management
 									a.facNum,
 									b.DispatchLocation,
                                     b.DispatchTime
-								from HistPatientInfo a join Activity b on a.ActivityIdx = b.idx 
+								from HistPatientInfo a join HistActivity b on a.ActivityIdx = b.idx 
 								where (b.idx = @activityIdx)
 
 					";
@@ -274,7 +274,7 @@ namespace TalmeVel.SQL_Database_Management
 							CLOSE SYMMETRIC KEY WelritroSymetricKey
 					";
 
-			// The archive fallback reads HistActivity while the archive join above uses Activity.
+			// The archive fallback reads HistActivity, as does the archive join above.
 			query +=
 					@"
 						END
