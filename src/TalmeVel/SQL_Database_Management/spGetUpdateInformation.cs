@@ -28,9 +28,9 @@ namespace TalmeVel.SQL_Database_Management
 			FillRoutinesTable(true);			// get all routines from DB MASTER
 
 			// The version checked must match the one recorded by InstallRoutine.
-			if (!CheckForUpdate(entityType, entityName, 1, 12))
+			if (!CheckForUpdate(entityType, entityName, 1, 13))
 			{
-				InstallRoutine(1, 12);
+				InstallRoutine(1, 13);
 			}
 		}
 
@@ -81,7 +81,7 @@ namespace TalmeVel.SQL_Database_Management
 
 						select @returnTime as 'LastReadTime'
 							DELETE FROM UpdateInformation 
-								where timestamp < DateAdd(minute, -@deleteAgeMins, GETDATE())
+								where timestamp < DateAdd(minute, -@deleteAgeMins, getUTCDate())
 
 						if not exists(select * from INFORMATION_SCHEMA.TABLES where TABLE_NAME = N'ActiveUsers')
 						BEGIN
