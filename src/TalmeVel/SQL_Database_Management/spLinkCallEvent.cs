@@ -20,8 +20,8 @@ namespace TalmeVel.SQL_Database_Management
 		{
 			Prepare(conn, false);
 			FillRoutinesTable(true);
-			// Version 1.17; any lower recorded version causes a reinstall.
-			if (!CheckForUpdate(entityType, entityName, 1, 17)) InstallRoutine(1, 17);
+			// Version 1.18; any lower recorded version causes a reinstall.
+			if (!CheckForUpdate(entityType, entityName, 1, 18)) InstallRoutine(1, 18);
 		}
 
 		public override void Execute(SqlConnection conn, bool isPrimary, int changeNumber)
@@ -56,7 +56,7 @@ namespace TalmeVel.SQL_Database_Management
 				if (not exists (select * from activity where masterCatalog = @fdNum and MasterIdx = @eventNum))
 				begin
 					insert into Activity (ActivityAlarmTime, MasterCatalog, MasterIdx, ActivityType, DispatchTime) values ( @callTime, @fdNum, @eventNum, @actType, @linkTime )
-					select @eventID = max(idx) from Activity
+					select @eventID = SCOPE_IDENTITY()
 	
 					DECLARE @runNum nvarchar(50)
 					DECLARE @year int
@@ -74,7 +74,7 @@ namespace TalmeVel.SQL_Database_Management
 					SELECT @currentYear = YEAR(getdate())
 					if (@currentYear = @runNumberYear)
 					begin
-						SELECT @maxRunNum = convert(int, parmValue) + 1 from SiteParameters where parmName like 'HighestRunNumberThisYear'
+						SELECT @maxRunNum = convert(int, parmValue) + 1 from SiteParameters with (updlock, holdlock) where parmName like 'HighestRunNumberThisYear'
 						UPDATE SiteParameters set parmValue = convert(nvarchar, @maxRunNum) where parmName like 'HighestRunNumberThisYear'
 					end
 					else
