@@ -25,7 +25,7 @@ namespace TalmeVel.SQL_Database_Management
 		public spUpdateEventDataField() { }
 
 		/// <summary>
-		/// Installs version 1.2 only when CheckForUpdate returns false for this routine.
+		/// Installs version 1.3 only when CheckForUpdate returns false for this routine.
 		/// </summary>
 		public override void Execute(SqlConnection conn, bool isPrimary)
 		{
@@ -36,9 +36,9 @@ namespace TalmeVel.SQL_Database_Management
 
 			// The version numbers here and in InstallRoutine must agree, or the stored version
 			// will not match the check.
-			if (!CheckForUpdate(entityType, entityName, 1, 2))
+			if (!CheckForUpdate(entityType, entityName, 1, 3))
 			{
-				InstallRoutine(1, 2);
+				InstallRoutine(1, 3);
 			}
 
 		}
@@ -441,7 +441,7 @@ namespace TalmeVel.SQL_Database_Management
 	
 					DECLARE @runTime DateTime
 					SELECT @runTime = ActivityAlarmTime from Activity where idx = @EventID
-					insert into @runNums(runNumber) select runNumber from Activity where YEAR(ActivityAlarmTime) = YEAR(@runTime)
+					insert into @runNums(runNumber) select runNumber from Activity where YEAR(ActivityAlarmTime) = YEAR(getdate())
 	
 					declare @year int
 					select @year = datepart(yy, getdate()) % 100
