@@ -101,6 +101,7 @@ namespace TalmeVel.SQL_Database_Management
 						select @callTypeIdx = idx from ActivityTypes where Activity like 'Police'
 						insert into [MemberCallTypeSelections] (memberIdx, callTypeIdx) select idx, @callTypeIdx from Members where WantPoliceCall = 1
 
+						set @callTypeIdx = null
 						select @callTypeIdx = idx from ActivityTypes where Activity like 'Code 60'
 						if (@callTypeIdx is not null)
 						begin
