@@ -944,7 +944,7 @@ namespace WELRITRO.BL.Data
 
 		~DispatchRun()
 			{
-			Dispose(true);
+			Dispose(false);
 			}
 		#endregion /Dispose_Redispose
 		#region Update
@@ -954,8 +954,8 @@ namespace WELRITRO.BL.Data
 				return;
 			if (dataUpdated)
 				{
-				// eventIdRequested ensures the create path runs at most once per instance, even if
-				// EventId is still 0 on a later call.
+				// eventIdRequested ensures the create path runs at most once at a time; a failed
+				// attempt clears it so a later call tries again.
 				if (EventId == 0 && eventIdRequested == false)
 					{
 					eventIdRequested = true;
@@ -963,11 +963,20 @@ namespace WELRITRO.BL.Data
 					// Creation is repeated until CreateRunOnDatabase yields a positive id. A null
 					// result from the procedure sets EventId to -1, which keeps the loop going.
 					// Each attempt raises the create-call event with the attempt number.
-					while (EventId <= 0)
+					try
 						{
-						++tries;
-						EventDispatcher.TriggerCreateCallEvent(this, new CreateCallEventArgs(tries));
-						CreateRunOnDatabase(DispatchLocation);
+						while (EventId <= 0)
+							{
+							++tries;
+							EventDispatcher.TriggerCreateCallEvent(this, new CreateCallEventArgs(tries));
+							CreateRunOnDatabase(DispatchLocation);
+							}
+						}
+					catch
+						{
+						EventId = 0;
+						eventIdRequested = false;
+						throw;
 						}
 					// For fault tolerance
 					if (tries > 1)
@@ -1035,11 +1044,12 @@ namespace WELRITRO.BL.Data
 					sda.sa.sqlDB.AddInParameter(cmd, "address", DbType.String, dpCallAddress.Value);
 					}
 
-				if (dpZip.Value.Length > 0)
+				int zipValue;
+				if (dpZip.Value.Length > 0 && Int32.TryParse(dpZip.Value.Split('-')[0], out zipValue))
 					{
-					// Int32.Parse requires a non-empty dpZip to hold digits only. A value such as
-					// "12345-6789" throws FormatException and the whole update is lost.
-					sda.sa.sqlDB.AddInParameter(cmd, "zip", DbType.Int32, Int32.Parse(dpZip.Value));
+					// A ZIP+4 such as "12345-6789" is saved as its five-digit part; any other value
+					// that is not a number is left off the command like an empty one.
+					sda.sa.sqlDB.AddInParameter(cmd, "zip", DbType.Int32, zipValue);
 					}
 
 				if (dpCity.Value.Length > 0)
@@ -1170,10 +1180,11 @@ namespace WELRITRO.BL.Data
 				sda.sa.sqlDB.AddInParameter(cmd, "callType", DbType.String, dpRunType.Value);
 				sda.sa.sqlDB.AddInParameter(cmd, "address", DbType.String, dpCallAddress.Value);
 
-				if (dpZip.Value.Length > 0)
+				int zipValue;
+				if (dpZip.Value.Length > 0 && Int32.TryParse(dpZip.Value.Split('-')[0], out zipValue))
 					{
-					// Same digits-only requirement on dpZip as in UpdateRunOnDatabase.
-					sda.sa.sqlDB.AddInParameter(cmd, "zip", DbType.Int32, Int32.Parse(dpZip.Value));
+					// Same handling of dpZip as in UpdateRunOnDatabase.
+					sda.sa.sqlDB.AddInParameter(cmd, "zip", DbType.Int32, zipValue);
 					}
 
 				if (dpCity.Value.Length > 0)
