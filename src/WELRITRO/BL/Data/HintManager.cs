@@ -36,8 +36,8 @@ namespace WELRITRO.BL.Data {
 		}
 
 		/// <summary>
-		/// The finalizer also goes through Dispose, so an undisposed file-backed instance still
-		/// rewrites its file when collected.
+		/// The finalizer also goes through Dispose, but only an explicit Dispose rewrites the
+		/// hint file.
 		/// </summary>
 		~HintManager() {
 			Dispose(false);
@@ -49,7 +49,7 @@ namespace WELRITRO.BL.Data {
 		}
 
 		protected virtual void Dispose(bool disposing) {
-			if(!dontUpdateHints) {
+			if(disposing && !dontUpdateHints) {
 				UpdateHintFile();
 			}
 		}
