@@ -69,14 +69,14 @@ namespace WELRITRO.BL.Data
                 //if wantSnpp==T, get all SNPP recipients, or get everybody
                 if (wantSnpp && isEmailSnpp)
                 {
-                    this.recipients.Add(recipient);
+                    this.recipients.Add(new NotificationRecipient(new string(recipient.contactRef.ToString().TakeWhile(c => c != '@').ToArray()), recipient.wantWx, recipient.wantMap, recipient.Enabled));
                 }
                 //if wantSMPP==T, get all SMPP recipients
                 else if (wantSmpp && isEmailSmpp)
                 {
-                    this.recipients.Add(recipient);
+                    this.recipients.Add(new NotificationRecipient(new string(recipient.contactRef.ToString().TakeWhile(c => c != '@').ToArray()), recipient.wantWx, recipient.wantMap, recipient.Enabled));
                 }
-                else if (!isEmailSmpp && !isEmailSnpp)
+                else if (!wantSnpp && !wantSmpp && !isEmailSmpp && !isEmailSnpp)
                 {
                     this.recipients.Add(recipient);
                 }
@@ -445,7 +445,7 @@ namespace WELRITRO.BL.Data
                         CallType = runData.dpRunType.Value,
                         TimeOfCall = runData.dpCallTime.Value,
                         DispatchTime = runData.dpDispatchTime.Value,
-                        ReportDispatchTime = bool.Parse(SiteParameters.GetSiteParameterValue(0, "ReportDispatchTimeToEmRep", "0")[0]),
+                        ReportDispatchTime = bool.Parse(SiteParameters.GetSiteParameterValue(0, "ReportDispatchTimeToEmRep", "false")[0]),
 
                         MessageType = WELRITROEmergencyReportingConnector.Models.NotificationType.AidMessage,
                         RunInfo = new WELRITROEmergencyReportingConnector.Models.IncidentBasics()
@@ -575,8 +575,7 @@ namespace WELRITRO.BL.Data
             if (wantMailMessages)
             {
 
-                // true selects only pager contacts from the dataset; plain crew contacts still
-                // come through the list overload.
+                // true selects only pager contacts from the dataset and from the crew contacts.
                 FindNotificationRecipients(desiredFdNum, runNumber, runData, notification, true);
                 if (notification.recipients.Count == 0)
                 {
