@@ -144,7 +144,10 @@ namespace WELRITRO.BL.Data.Mapping
                     };
 
                     // Keeps only the five-digit part, e.g. "12345-6789" becomes "12345".
-                    answer.zip = answer.zip.Split('-')[0];
+                    if (answer.zip != null)
+                    {
+                        answer.zip = answer.zip.Split('-')[0];
+                    }
 
                     String housenumber = (string)jsonResults.SelectToken("items[0].address.houseNumber");
                     String street = (string)jsonResults.SelectToken("items[0].address.street");
