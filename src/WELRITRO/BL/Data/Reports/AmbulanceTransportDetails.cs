@@ -130,7 +130,7 @@ namespace WELRITRO.BL.Data.Reports {
 
       List<string> columnTypeFormatList = new List<string>();
       columnTypeFormatList.AddRange(new string[] { "", // Run Number
-                                                   "", "", "", "", "", "", "", "HH:mm:ss", "HH:mm:ss", "HH:mm:ss", "HH:mm:ss", "HH:mm:ss", "HH:mm:ss", "", "", "" });
+                                                   "", "", "", "", "", "", "", "", "HH:mm:ss", "HH:mm:ss", "HH:mm:ss", "HH:mm:ss", "HH:mm:ss", "HH:mm:ss", "", "", "" });
 
       List<int> columnWidthList = new List<int>();
       columnWidthList.AddRange(new int[] { 100, // Run Number
@@ -376,10 +376,10 @@ namespace WELRITRO.BL.Data.Reports {
               DataSet masterTemp = new DataSet();
               thread.FillDataAdapterFromStoredProcWithArguments("GetTraumaCallMasterInfo", masterTemp, "Addresses",
                   row["MasterIdx"], showArchives);
-              // With exactly one table, the first row is expected to be present. Its address
-              // overwrites the transport's own address; any other table count leaves the address
+              // With exactly one table holding at least one row, the first row's address
+              // overwrites the transport's own address; anything else leaves the address
               // unchanged.
-              if (masterTemp.Tables.Count == 1) {
+              if (masterTemp.Tables.Count == 1 && masterTemp.Tables[0].Rows.Count > 0) {
                 row["ActivityAddress"] = masterTemp.Tables[0].Rows[0]["ActivityAddress"];
                 row["ActivityCity"] = masterTemp.Tables[0].Rows[0]["ActivityCity"];
                 row["ActivityState"] = masterTemp.Tables[0].Rows[0]["ActivityState"];
@@ -438,15 +438,15 @@ namespace WELRITRO.BL.Data.Reports {
 
       foreach (DataRow row in reportDataTable.Rows) {
         DataRow newRow = myExcelData.NewRow();
-        // ActivityAlarmTime and DispatchTime must hold parseable values, because DateTime.Parse
-        // throws on anything else. Parsing uses the current culture.
+        // ActivityAlarmTime must hold a parseable value, because DateTime.Parse throws on anything
+        // else. A null DispatchTime exports as blank. Parsing uses the current culture.
         DateTime alarm = DateTime.Parse(row["ActivityAlarmTime"].ToString());
         newRow["Run Number"] = row["RunNumber"];
         // The alarm value is split into a date column and a time column, e.g. a 14:05:09 alarm
         // gives "14:05:09" in Alarm Time.
         newRow["Date"] = alarm.ToString("yyyy/MM/dd");
         newRow["Alarm Time"] = alarm.ToString("HH:mm:ss");
-        newRow["Dispatch Time"] = DateTime.Parse(row["DispatchTime"].ToString()).ToString("HH:mm:ss");
+        newRow["Dispatch Time"] = GoodTime(row["DispatchTime"]);
         newRow["Address"] = row["ActivityAddress"];
         newRow["City"] = row["ActivityCity"];
         newRow["State"] = row["ActivityState"];
