@@ -427,10 +427,9 @@ namespace WELRITRO.BL.Data.Reports
 
         // timeAddr holds several values split by carriage returns, and the first must parse as a
         // date and time. DateTime.Parse throws if it does not, and the same holds for DispatchTime
-        // even when it is not shown.
+        // when it is shown.
         timeAddrValues = (row["timeAddr"].ToString()).Split('\r');
         DateTime addrTime = DateTime.Parse(timeAddrValues[0]);
-        DateTime dispatchTime = DateTime.Parse(row["DispatchTime"].ToString());
         newRow["Date"] = addrTime.ToString("yyyy/MM/dd");
         // The site value must be "True" or "False", or bool.Parse throws. It is read again for
         // every row.
@@ -441,7 +440,7 @@ namespace WELRITRO.BL.Data.Reports
         else
         {
           newRow["Time"] = "A:" + addrTime.ToString("HH:mm:ss") + "\n"
-                         + "D:" + dispatchTime.ToString("HH:mm:ss");
+                         + "D:" + DateTime.Parse(row["DispatchTime"].ToString()).ToString("HH:mm:ss");
         }
 
         // Name holds "Last,First", then the patient type, then the sub-type, each on its own
