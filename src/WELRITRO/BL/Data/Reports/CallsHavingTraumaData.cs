@@ -114,7 +114,7 @@ namespace WELRITRO.BL.Data.Reports
             allowPrintChecked.AddRange(new bool[] { true, true, true, true, true, true, true, true, true, true, true, true, true, true, true, true, true, true });
             headerText.AddRange(new string[] { "Run Number", "Review", "Date", "Time", "Receiving Facility", "Receiving Physician", "Acceptance", "Pt. Last Name", "Pt. First Name", "Pt. Type", "Pt. Sub-type", "Diagnosis", "Referring Facility", "Facility Number", "Referring Physician", "Transport", "Transport Team", "Issues" });
             dataType.AddRange(new string[] { "String", "YesBlank", "String", "String", "String", "String", "String", "String", "String", "String", "String", "String", "String", "String", "String", "String", "String", "String" });
-            totalFormat.AddRange(new string[] { "", "", "", "", "", "", "", "", "", "", "", "", "", "", "", "", "" });
+            totalFormat.AddRange(new string[] { "", "", "", "", "", "", "", "", "", "", "", "", "", "", "", "", "", "" });
             excelWidths.AddRange(new float[] { 15, 10, 10, 10, 35f, 35f, 15f, 35f, 35f, 15f, 20f, 35f, 35f, 20f, 35f, 10f, 35f, 35f});
             autoSize.AddRange(new DataGridViewAutoSizeColumnMode[] {  DataGridViewAutoSizeColumnMode.AllCells,
                                                                         DataGridViewAutoSizeColumnMode.AllCells,
@@ -404,6 +404,10 @@ namespace WELRITRO.BL.Data.Reports
                 // export.
                 ProcessAgainstRules(reportDataTable);
                 CreateExcelTableFromData();
+            }
+            else if (myExcelData != null) {
+                myExcelData.Dispose();
+                myExcelData = null;
             }
         }
 
