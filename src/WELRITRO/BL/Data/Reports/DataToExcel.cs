@@ -105,7 +105,7 @@ namespace WELRITRO.BL.Data.Reports
 
         public void FormattingExcelCells(Excel.Range range, string HTMLcolorCode, System.Drawing.Color fontColor, bool bold)
         {
-            range.Interior.Color = System.Drawing.ColorTranslator.FromHtml(HTMLcolorCode);
+            range.Interior.Color = System.Drawing.ColorTranslator.ToOle(System.Drawing.ColorTranslator.FromHtml(HTMLcolorCode));
             // Excel expects an OLE color value for the font, so the Color is converted with ToOle.
             range.Font.Color = System.Drawing.ColorTranslator.ToOle(fontColor);
             range.Font.Bold = bold;
@@ -172,7 +172,7 @@ namespace WELRITRO.BL.Data.Reports
                     if (startRow == headerRow + 1)
                     {
                         excelSheet.Cells[headerRow, i + 1] = headerText;
-                        excelSheet.Cells.Font.Color = System.Drawing.Color.Black;//Black-White Font default so dont cgange it from black so that it will print normally
+                        excelSheet.Cells.Font.Color = System.Drawing.ColorTranslator.ToOle(System.Drawing.Color.Black);//Black-White Font default so dont cgange it from black so that it will print normally
                     }
 
                     string s = ReformatString(oList[i]);
