@@ -426,6 +426,11 @@ namespace WELRITRO.BL.Data.Reports
                 ProcessAgainstRules(reportDataTable);
                 CreateExcelTableFromData();
             }
+            else if (myExcelData != null)
+            {
+                myExcelData.Dispose();
+                myExcelData = null;
+            }
         }
 
         private DateTime GetBestAnswer(object o1, object o2, bool wantMaxDate = false)
@@ -517,7 +522,7 @@ namespace WELRITRO.BL.Data.Reports
                 d["Run Number"] = dr["RunNumber"];
                 d["Date"] = alarmTime.ToString(@"yyyy/MM/dd");
                 d["Alarm Time"] = alarmTime.ToString(@"HH:mm:ss");
-                d["Dispatch Time"] = DateTime.Parse(dr["DispatchTime"].ToString()).ToString(@"HH:mm:ss");
+                d["Dispatch Time"] = GoodTime(dr["DispatchTime"]);
                 d["Nature of Call"] = dr["ActivityReason"];
                 d["Address"] = dr["ActivityAddress"];
                 d["City"] = dr["ActivityCity"];
