@@ -487,7 +487,7 @@ namespace WELRITRO.BL.Data.Reports
             {
                 reportDataTable.Columns["RunNumber"].Caption = "Run Number";
                 reportDataTable.Columns["SupportAgencies"].Caption = "Other Agencies Involved";
-                reportDataTable.Columns["ActivityAlarmTime"].Caption = "Dispatch Time";
+                reportDataTable.Columns["ActivityAlarmTime"].Caption = "Alarm Time";
                 reportDataTable.Columns["ActivityReason"].Caption = "Nature of Call";
                 reportDataTable.Columns["ActivityAddress"].Caption = "Address";
                 reportDataTable.Columns["ActivityCity"].Caption = "City";
