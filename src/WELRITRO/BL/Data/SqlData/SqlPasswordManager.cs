@@ -190,6 +190,10 @@ namespace WELRITRO.BL.Data.SqlData
       /// </param>
       private static void GenerateBasicParameterDataSet(DataSet parameters, Exception ex = null)
       {
+        if (parameters.Tables.Count > 0)
+        {
+          return;
+        }
         parameters.Tables.Add("Info.Config");
         parameters.Tables[0].Columns.Add("server", typeof(string));
         parameters.Tables[0].Columns.Add("user", typeof(string));
