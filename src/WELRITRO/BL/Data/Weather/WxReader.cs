@@ -79,14 +79,13 @@ namespace WELRITRO.BL.Data.Weather
 
 			if (!string.IsNullOrEmpty(raw))
 			{
-				//trim first and last bracket to test json
+				//parse the search reply as a json array of matches
 				try
 				{
-					// The search reply is a JSON array; dropping the outer brackets leaves one
-					// object for JObject.Parse, so if the search returns more than one city the
-					// parse throws and the request fails.
-					raw = raw.Substring(1, (raw.Length - 2));
-					dynamic jsonLoc = JObject.Parse(raw);
+					// The search reply is a JSON array; the first matching city is used, and an
+					// empty result leaves the request failed.
+					JArray locations = JArray.Parse(raw);
+					dynamic jsonLoc = locations[0];
 					string locationKey = jsonLoc.Key;
 					zip= jsonLoc.PrimaryPostalCode;
 					city = jsonLoc.EnglishName;
