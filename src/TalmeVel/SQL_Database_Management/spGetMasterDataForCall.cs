@@ -29,10 +29,10 @@ namespace TalmeVel.SQL_Database_Management
 		{
 			Prepare(conn, false);
 			FillRoutinesTable(true);
-			// Reinstalls only when the stored routine is below version 1.6.
-			if (!CheckForUpdate(entityType, entityName, 1, 6))
+			// Reinstalls only when the stored routine is below version 1.7.
+			if (!CheckForUpdate(entityType, entityName, 1, 7))
 			{
-				InstallRoutine(1, 6);
+				InstallRoutine(1, 7);
 			}
 
 		}
@@ -136,13 +136,13 @@ namespace TalmeVel.SQL_Database_Management
 			if (UsesEncryption())
 			{
 				sql += @"
-										@ptName = convert(nvarchar(200), DECRYPTBYKEY(b.FirstName)) + ' ' + convert(nvarchar(200), DECRYPTBYKEY(b.MiddleInitial)) + ' ' + convert(nvarchar(200), DECRYPTBYKEY(b.LastName))
+										@ptName = convert(nvarchar(200), DECRYPTBYKEY(b.FirstName)) + ' ' + coalesce(convert(nvarchar(200), DECRYPTBYKEY(b.MiddleInitial)) + ' ', '') + convert(nvarchar(200), DECRYPTBYKEY(b.LastName))
 					";
 			}
 			else
 			{
 				sql += @"
-										@ptName = convert(nvarchar(200), b.FirstName) + ' ' + convert(nvarchar(200), b.MiddleInitial) + ' ' + convert(nvarchar(200), b.LastName)
+										@ptName = convert(nvarchar(200), b.FirstName) + ' ' + coalesce(convert(nvarchar(200), b.MiddleInitial) + ' ', '') + convert(nvarchar(200), b.LastName)
 					";
 			}
 			// The patient lookup goes by index1, which is the master index when one is set, not
@@ -198,13 +198,13 @@ namespace TalmeVel.SQL_Database_Management
 			if (UsesEncryption())
 			{
 				sql += @"
-										@ptName = convert(nvarchar(200), DECRYPTBYKEY(b.FirstName)) + ' ' + convert(nvarchar(200), DECRYPTBYKEY(b.MiddleInitial)) + ' ' + convert(nvarchar(200), DECRYPTBYKEY(b.LastName))
+										@ptName = convert(nvarchar(200), DECRYPTBYKEY(b.FirstName)) + ' ' + coalesce(convert(nvarchar(200), DECRYPTBYKEY(b.MiddleInitial)) + ' ', '') + convert(nvarchar(200), DECRYPTBYKEY(b.LastName))
 					";
 			}
 			else
 			{
 				sql += @"
-										@ptName = convert(nvarchar(200), b.FirstName) + ' ' + convert(nvarchar(200), b.MiddleInitial) + ' ' + convert(nvarchar(200), b.LastName)
+										@ptName = convert(nvarchar(200), b.FirstName) + ' ' + coalesce(convert(nvarchar(200), b.MiddleInitial) + ' ', '') + convert(nvarchar(200), b.LastName)
 					";
 			}
 			sql += @"
