@@ -447,9 +447,6 @@ namespace WELRITRO.BL.Data.Reports
                 // part 2 the receiving physician. Missing parts leave those cells null.
                 string[] sTemp = dr["timeAddr"].ToString().Split('\r');
                 var callTime = DateTime.Parse(sTemp[0]);
-                // DispatchTime is parsed even when the site hides it, so every row needs a
-                // parseable value or DateTime.Parse throws.
-                var dispatchTime = DateTime.Parse(dr["DispatchTime"].ToString());
                 excelRow["Date"] = callTime.ToString("yyyy/MM/dd");
                 // bool.Parse throws unless the site value is "true" or "false" in any case; the
                 // default here is "False".
@@ -461,7 +458,7 @@ namespace WELRITRO.BL.Data.Reports
                 {
                     // Shows alarm and dispatch time on two lines, for example
                     // "A:14:05:00\nD:13:58:30".
-                    excelRow["Time"] = "A:" + callTime.ToString("HH:mm:ss") + "\nD:" + dispatchTime.ToString("HH:mm:ss");
+                    excelRow["Time"] = "A:" + callTime.ToString("HH:mm:ss") + "\nD:" + DateTime.Parse(dr["DispatchTime"].ToString()).ToString("HH:mm:ss");
                 }
 
                 if (sTemp.Length > 1) {

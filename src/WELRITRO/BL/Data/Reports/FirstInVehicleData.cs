@@ -537,15 +537,17 @@ namespace WELRITRO.BL.Data.Reports
             foreach (DataRow row in reportDataTable.Rows)
             {
                 DataRow newRow = myExcelData.NewRow();
-                // ActivityAlarmTime and DispatchTime must hold text that parses in the current
-                // culture. An empty value makes DateTime.Parse throw a FormatException.
+                // ActivityAlarmTime must hold text that parses in the current culture. An empty
+                // value makes DateTime.Parse throw a FormatException. A null DispatchTime exports
+                // as blank.
                 DateTime testAlarmTime = DateTime.Parse(row["ActivityAlarmTime"].ToString());
 
                 newRow["Run Number"] = row["RunNumber"];
                 newRow["Other Agencies Involved"] = row["SupportAgencies"];
                 newRow["Date"] = testAlarmTime.ToString("yyyy/MM/dd");
                 newRow["Alarm Time"] = testAlarmTime.ToString("HH:mm:ss");
-                newRow["Dispatch Time"] = DateTime.Parse(row["DispatchTime"].ToString()).ToString("HH:mm:ss");
+                DateTime dispatchTime = TestObjects.TestDateTimeData(row["DispatchTime"], DateTime.MinValue);
+                newRow["Dispatch Time"] = (dispatchTime == DateTime.MinValue) ? "" : dispatchTime.ToString("HH:mm:ss");
                 newRow["Nature of Call"] = row["ActivityReason"];
                 newRow["Address"] = row["ActivityAddress"];
                 newRow["City"] = row["ActivityCity"];
