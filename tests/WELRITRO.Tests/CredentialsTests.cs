@@ -42,6 +42,12 @@ namespace WELRITRO.Tests
 				sa.SetUpFactory();
 				string connection = (string)typeof(Database).GetProperty("ConnectionString", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(sa.sqlDB);
 				Assert.Equal("server=sql-dispatch01;Initial Catalog=WELRITRO;Persist Security Info=False;User ID=reports;Password=R3ports!", connection);
+
+				// With no credentials file, each lookup answers the placeholder.
+				File.Delete(file);
+				using (SqlPasswordManager passwords = new SqlPasswordManager())
+					for (int i = 0; i < 2; i++)
+						Assert.Equal("DEFAULT_PASSWORD_PLACEHOLDER", passwords.GetSchemaPassword("sql-dispatch01", "WELRITRO", "cad"));
 			}
 			finally
 			{

@@ -141,6 +141,13 @@ namespace WELRITRO.Tests
 			int backId = sqlData.addScheduledRun(back);
 			Assert.Equal("Return: Dialysis, chair 4", sqlData.ReadDefinedSchedules(0).Tables[0].AsEnumerable().Single(r => (int)r["idx"] == backId)["Reason"]);
 
+			// A schedule that ended yesterday is cleared; one that runs on stays.
+			int ended = sqlData.addScheduledRun(new ScheduledRunData(0, "Sched Ended", "1 Main St", "", "Towson", "MD", "21204", "", "", "", "", "", "", "", "", "", "",
+				DateTime.Today.AddDays(-3), DateTime.Today.AddDays(-1), "10:00", false, false, false, true, false, false, false, false, "Visit", "", "", "", "", "", "", "", "", "", 0, true));
+			sqlData.ClearExpiredSchedule(ended);
+			sqlData.ClearExpiredSchedule(id);
+			Assert.Equal(new[] { id }, sqlData.ReadDefinedSchedules(0).Tables[0].AsEnumerable().Select(r => (int)r["idx"]).Where(x => x == id || x == ended));
+
 			foreach (int schedule in new[] { id, visit, backId })
 				sqlData.deleteScheduledRun(schedule);
 			Assert.DoesNotContain(sqlData.ReadDefinedSchedules(0).Tables[0].AsEnumerable(), r => new[] { id, visit, backId }.Contains((int)r["idx"]));

@@ -129,6 +129,24 @@ namespace WELRITRO.Tests
 						Assert.False(reopened.dpIncidentClosed.Value);
 						Assert.Equal("", reopened.dpDisposition.Value);
 					}
+
+					// A ZIP+4 is left off the save; the rest of the change is saved.
+					run.dpZip.UpdateFromApp("21601-1234");
+					run.dpNature.UpdateFromApp("Shed fire");
+					run.ProcessUpdates();
+					using (DispatchRun saved = new DispatchRun(1, eventId, 0))
+						Assert.Equal(new[] { "Shed fire", "21601" }, new[] { saved.dpNature.Value, saved.dpZip.Value });
+
+					// Saving a run of last year leaves this year's highest run number, a newer run's, as it was.
+					using (NewRun(callTime, "16 Mill Pond Rd", "Smoke")) { }
+					object highest = db.Scalar("select ParmValue from SiteParameters where ParmName like @p0", "HighestRunNumberThisYear");
+					db.Scalar("update Activity set ActivityAlarmTime = @p0, RunNumber = @p1 where idx = @p2", callTime.AddYears(-1), "[xxFD]" + (callTime.Year - 1) % 100 + "-00007", eventId);
+					using (DispatchRun lastYear = new DispatchRun(1, eventId, 0))
+					{
+						lastYear.dpNature.UpdateFromApp("Shed fire, last year");
+						lastYear.ProcessUpdates();
+					}
+					Assert.Equal(highest, db.Scalar("select ParmValue from SiteParameters where ParmName like @p0", "HighestRunNumberThisYear"));
 				}
 			}
 			finally
