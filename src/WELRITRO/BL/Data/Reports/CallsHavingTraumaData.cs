@@ -114,7 +114,7 @@ namespace WELRITRO.BL.Data.Reports
             allowPrintChecked.AddRange(new bool[] { true, true, true, true, true, true, true, true, true, true, true, true, true, true, true, true, true, true });
             headerText.AddRange(new string[] { "Run Number", "Review", "Date", "Time", "Receiving Facility", "Receiving Physician", "Acceptance", "Pt. Last Name", "Pt. First Name", "Pt. Type", "Pt. Sub-type", "Diagnosis", "Referring Facility", "Facility Number", "Referring Physician", "Transport", "Transport Team", "Issues" });
             dataType.AddRange(new string[] { "String", "YesBlank", "String", "String", "String", "String", "String", "String", "String", "String", "String", "String", "String", "String", "String", "String", "String", "String" });
-            totalFormat.AddRange(new string[] { "", "", "", "", "", "", "", "", "", "", "", "", "", "", "", "", "" });
+            totalFormat.AddRange(new string[] { "", "", "", "", "", "", "", "", "", "", "", "", "", "", "", "", "", "" });
             excelWidths.AddRange(new float[] { 15, 10, 10, 10, 35f, 35f, 15f, 35f, 35f, 15f, 20f, 35f, 35f, 20f, 35f, 10f, 35f, 35f});
             autoSize.AddRange(new DataGridViewAutoSizeColumnMode[] {  DataGridViewAutoSizeColumnMode.AllCells,
                                                                         DataGridViewAutoSizeColumnMode.AllCells,
@@ -405,6 +405,10 @@ namespace WELRITRO.BL.Data.Reports
                 ProcessAgainstRules(reportDataTable);
                 CreateExcelTableFromData();
             }
+            else if (myExcelData != null) {
+                myExcelData.Dispose();
+                myExcelData = null;
+            }
         }
 
         private void CreateExcelTableFromData() {
@@ -443,9 +447,6 @@ namespace WELRITRO.BL.Data.Reports
                 // part 2 the receiving physician. Missing parts leave those cells null.
                 string[] sTemp = dr["timeAddr"].ToString().Split('\r');
                 var callTime = DateTime.Parse(sTemp[0]);
-                // DispatchTime is parsed even when the site hides it, so every row needs a
-                // parseable value or DateTime.Parse throws.
-                var dispatchTime = DateTime.Parse(dr["DispatchTime"].ToString());
                 excelRow["Date"] = callTime.ToString("yyyy/MM/dd");
                 // bool.Parse throws unless the site value is "true" or "false" in any case; the
                 // default here is "False".
@@ -457,7 +458,7 @@ namespace WELRITRO.BL.Data.Reports
                 {
                     // Shows alarm and dispatch time on two lines, for example
                     // "A:14:05:00\nD:13:58:30".
-                    excelRow["Time"] = "A:" + callTime.ToString("HH:mm:ss") + "\nD:" + dispatchTime.ToString("HH:mm:ss");
+                    excelRow["Time"] = "A:" + callTime.ToString("HH:mm:ss") + "\nD:" + DateTime.Parse(dr["DispatchTime"].ToString()).ToString("HH:mm:ss");
                 }
 
                 if (sTemp.Length > 1) {
