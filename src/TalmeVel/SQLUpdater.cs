@@ -120,7 +120,7 @@ namespace TalmeVel
 
         Thread updaterThread = new Thread(StatusThread);
         updaterThread.Name = "SQL Updater Thread" + ndx.ToString();
-        updaterThread.Start((object)updateElements[ndx]);
+        updaterThread.Start(updateElements[ndx]);
       }
 
       // Copies the list so the splash screen gets its own list instead of the one the threads

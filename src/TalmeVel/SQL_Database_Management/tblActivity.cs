@@ -88,7 +88,7 @@ namespace TalmeVel.SQL_Database_Management
 			{
 				case 131:
                     // For 131, major = 1 and minor = 31.
-                    int major = (int)(changeNumber / 100);
+                    int major = changeNumber / 100;
                     int minor = changeNumber % 100;
 					if (!CheckForUpdate(entityType, entityName, major, minor))
 					{
@@ -96,7 +96,7 @@ namespace TalmeVel.SQL_Database_Management
 					}
 					return;
                 case 132:
-                    major = (int)(changeNumber / 100);
+                    major = changeNumber / 100;
                     minor = changeNumber % 100;
                     if (!CheckForUpdate(entityType, entityName, major, minor))
                     {
@@ -104,7 +104,7 @@ namespace TalmeVel.SQL_Database_Management
                     }
                     return;
 				case 133:
-                    major = (int)(changeNumber / 100);
+                    major = changeNumber / 100;
                     minor = changeNumber % 100;
 					if (!CheckForUpdate(entityType, entityName, major, minor))
 					{
@@ -112,7 +112,7 @@ namespace TalmeVel.SQL_Database_Management
 					}
 					return;
 				case 134:
-                    major = (int)(changeNumber / 100);
+                    major = changeNumber / 100;
                     minor = changeNumber % 100;
 					if (!CheckForUpdate(entityType, entityName, major, minor))
 					{
@@ -120,7 +120,7 @@ namespace TalmeVel.SQL_Database_Management
 					}
 					return;
 				case 135:
-                    major = (int)(changeNumber / 100);
+                    major = changeNumber / 100;
                     minor = changeNumber % 100;
 					if (!CheckForUpdate(entityType, entityName, major, minor))
 					{
@@ -128,7 +128,7 @@ namespace TalmeVel.SQL_Database_Management
 					}
 					return;
 				case 136:
-                    major = (int)(changeNumber / 100);
+                    major = changeNumber / 100;
                     minor = changeNumber % 100;
 					if (!CheckForUpdate(entityType, entityName, major, minor))
 					{
@@ -136,7 +136,7 @@ namespace TalmeVel.SQL_Database_Management
 					}
 					return;
 				case 137:
-                    major = (int)(changeNumber / 100);
+                    major = changeNumber / 100;
                     minor = changeNumber % 100;
 					if (!CheckForUpdate(entityType, entityName, major, minor))
 					{
@@ -144,7 +144,7 @@ namespace TalmeVel.SQL_Database_Management
 					}
 					return;
 				case 138:
-                    major = (int)(changeNumber / 100);
+                    major = changeNumber / 100;
                     minor = changeNumber % 100;
 					if (!CheckForUpdate(entityType, entityName, major, minor))
 					{
@@ -152,7 +152,7 @@ namespace TalmeVel.SQL_Database_Management
 					}
 					return;
 				case 139:
-                    major = (int)(changeNumber / 100);
+                    major = changeNumber / 100;
                     minor = changeNumber % 100;
 					if (!CheckForUpdate(entityType, entityName, major, minor))
 					{
@@ -160,7 +160,7 @@ namespace TalmeVel.SQL_Database_Management
 					}
 					return;
 				case 140:
-                    major = (int)(changeNumber / 100);
+                    major = changeNumber / 100;
                     minor = changeNumber % 100;
 					if (!CheckForUpdate(entityType, entityName, major, minor))
 					{
@@ -168,7 +168,7 @@ namespace TalmeVel.SQL_Database_Management
 					}
 					return;
 				case 141:
-                    major = (int)(changeNumber / 100);
+                    major = changeNumber / 100;
                     minor = changeNumber % 100;
 					if (!CheckForUpdate(entityType, entityName, major, minor))
 					{
@@ -177,7 +177,7 @@ namespace TalmeVel.SQL_Database_Management
 					return;
                 // Adds DispatchLocation, which existing rows default to 1.
                 case 142:
-                    major = (int)(changeNumber / 100);
+                    major = changeNumber / 100;
                     minor = changeNumber % 100;
                     if (!CheckForUpdate(entityType, entityName, major, minor))
                     {
@@ -186,7 +186,7 @@ namespace TalmeVel.SQL_Database_Management
                     return;
                 // Adds DispatchTime as nullable. Change 144 must run after this to fill it.
                 case 143:
-                    major = (int)(changeNumber / 100);
+                    major = changeNumber / 100;
                     minor = changeNumber % 100;
                     if (!CheckForUpdate(entityType, entityName, major, minor))
                     {
@@ -196,7 +196,7 @@ namespace TalmeVel.SQL_Database_Management
                 // Copies ActivityAlarmTime into DispatchTime. It depends on 143 having added the
                 // column first.
                 case 144:
-                    major = (int)(changeNumber / 100);
+                    major = changeNumber / 100;
                     minor = changeNumber % 100;
                     if (!CheckForUpdate(entityType, entityName, major, minor))
                     {

@@ -74,7 +74,7 @@ namespace TalmeVel.SQL_Database_Management
         /// </summary>
         public override void Execute(SqlConnection conn, bool isPrimary, int changeNumber)
         {
-            int major = (int)(changeNumber / 100);
+            int major = changeNumber / 100;
             int minor = changeNumber % 100;
             Prepare(conn, false);
 

@@ -2020,7 +2020,7 @@ namespace WELRITRO.BL.Data
 				sqlData.sa.sqlDB.AddInParameter(cmd, "issues", DbType.String, pInfo.issues);
 				sqlData.sa.sqlDB.AddInParameter(cmd, "Acceptance", DbType.String, pInfo.Acceptance);
 				sqlData.sa.sqlDB.AddInParameter(cmd, "ptSubType", DbType.String, pInfo.patientSubType);
-				sqlData.sa.sqlDB.AddInParameter(cmd, "ptType", DbType.Int32, (int)pInfo.patientType);
+				sqlData.sa.sqlDB.AddInParameter(cmd, "ptType", DbType.Int32, pInfo.patientType);
 				sqlData.sa.sqlDB.AddInParameter(cmd, "recPhysician", DbType.String, pInfo.receivingPhysician);
 				sqlData.sa.sqlDB.AddInParameter(cmd, "recUnit", DbType.String, pInfo.receivingUnit);
 				sqlData.sa.sqlDB.AddInParameter(cmd, "refFacility", DbType.String, pInfo.referringFacility);
@@ -2077,7 +2077,7 @@ namespace WELRITRO.BL.Data
 				sqlData.sa.sqlDB.AddInParameter(cmd, "issues", DbType.String, pInfo.issues);
 				sqlData.sa.sqlDB.AddInParameter(cmd, "Acceptance", DbType.String, pInfo.Acceptance);
 				sqlData.sa.sqlDB.AddInParameter(cmd, "ptSubType", DbType.String, pInfo.patientSubType);
-				sqlData.sa.sqlDB.AddInParameter(cmd, "ptType", DbType.Int32, (int)pInfo.patientType);
+				sqlData.sa.sqlDB.AddInParameter(cmd, "ptType", DbType.Int32, pInfo.patientType);
 				sqlData.sa.sqlDB.AddInParameter(cmd, "recPhysician", DbType.String, pInfo.receivingPhysician);
 				sqlData.sa.sqlDB.AddInParameter(cmd, "recUnit", DbType.String, pInfo.receivingUnit);
 				sqlData.sa.sqlDB.AddInParameter(cmd, "refFacility", DbType.String, pInfo.referringFacility);
