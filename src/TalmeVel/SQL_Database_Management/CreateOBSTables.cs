@@ -239,7 +239,7 @@ namespace TalmeVel.SQL_Database_Management
             if (!CheckTableExists(entityName))
                 CreateTable(1, 0);
 
-            DataTable tableSchema = GetTableSchema(entityName);
+            GetTableSchema(entityName);
 
             if (!CheckForUpdate(entityType, entityName, 1, 1)) ManageKeysAndIndices(1, 1);
         }

@@ -23,7 +23,7 @@ namespace TalmeVel.SQL_Database_Management
             {
                 CreateTable(majorVersion: 1, minorVersion: 0);
             }
-            DataTable tableSchema = GetTableSchema(entityName);
+            GetTableSchema(entityName);
 
             // If the table exists, or was just created and brought to the baseline condition above, loop through update cases. These cases will only be executed once by any given
             // server in the chain by means of comparing DatabaseVersion to a table in the DB. MajorVersion should be the DbLevel of the release when this step is added, minorVersion

@@ -28,7 +28,7 @@ namespace TalmeVel.SQL_Database_Management
                     CreateTable(majorVersion: 1, minorVersion: 0);
                 }
                 // The schema is read but not used afterwards.
-                DataTable tableSchema = GetTableSchema(entityName);
+                GetTableSchema(entityName);
             }
         }
 

@@ -22,7 +22,7 @@ namespace TalmeVel.SQL_Database_Management
             {
                 CreateTable(majorVersion: 1, minorVersion: 0);
             }
-            DataTable tableSchema = GetTableSchema(entityName);
+            GetTableSchema(entityName);
         }
 
         // If you have Update files that affect tables you have to change, this override will call the base procedure to run them

@@ -365,7 +365,6 @@ namespace TalmeVel.SQL_Database_Management
 		private void AddColumns(System.Data.DataTable tableSchema, int majorVersion, int minorVersion)
 		{
 			string cmdStr = "";
-			int chgNum = (majorVersion * 100) + minorVersion;
 			if (!string.IsNullOrEmpty(cmdStr))
 			{
 				ExecuteNonQuery(cmdStr, "AddColumns");
@@ -546,7 +545,6 @@ namespace TalmeVel.SQL_Database_Management
 		private void AddColumns(System.Data.DataTable tableSchema, int majorVersion, int minorVersion)
 		{
 			string cmdStr = "";
-			int chgNum = (majorVersion * 100) + minorVersion;
 			if (!string.IsNullOrEmpty(cmdStr))
 			{
 				ExecuteNonQuery(cmdStr, "AddColumns");

@@ -31,7 +31,7 @@ namespace TalmeVel.SQL_Database_Management
                 }
 
                 // get the definition of the table so we can check individual columns
-                DataTable tbl = GetTableSchema(entityName);
+                GetTableSchema(entityName);
             }
         }
 
@@ -79,8 +79,6 @@ namespace TalmeVel.SQL_Database_Management
         private void AddColumns(DataTable tableSchema, int majorVersion, int minorVersion)
         {
             string script = "";
-
-            int changeNumber = (majorVersion * 100) + minorVersion;
 
             if (!string.IsNullOrEmpty(script))
             {

@@ -101,8 +101,6 @@ namespace TalmeVel.SQL_Database_Management
 		{
 			string cmd = "";
 
-			int number = majorVersion * 100 + minorVersion;
-
 			if (!string.IsNullOrEmpty(cmd))
 			{
 				ExecuteNonQuery(cmd, "AddColumns");

@@ -28,7 +28,7 @@ namespace TalmeVel.SQL_Database_Management
 
 
 				// This schema read is not used by anything that follows.
-				DataTable tableSchema = GetTableSchema(entityName);
+				GetTableSchema(entityName);
 
 
 			}

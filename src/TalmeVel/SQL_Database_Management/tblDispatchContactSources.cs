@@ -21,7 +21,7 @@ namespace TalmeVel.SQL_Database_Management
 			{
 				CreateTable(1, 0);
 			}
-			DataTable tableSchema = GetTableSchema(entityName);
+			GetTableSchema(entityName);
 			// Seeding runs as version 1.2, and no step 1.1 is ever applied to this table.
 			if (CheckForUpdate(entityType, entityName, 1, 2) == false)
 			{

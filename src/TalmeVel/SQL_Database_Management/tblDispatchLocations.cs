@@ -30,7 +30,7 @@ namespace TalmeVel.SQL_Database_Management
 				}
 
 				// get the definition of the table so we can check individual columns
-				DataTable tbl = GetTableSchema(entityName);
+				GetTableSchema(entityName);
 
 				// Fixed at 101, so the seed step always runs here instead of being driven by the
 				// caller.

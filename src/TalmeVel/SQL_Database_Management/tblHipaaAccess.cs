@@ -22,7 +22,7 @@ namespace TalmeVel.SQL_Database_Management
 				// batch.
 				CreateTable(1, 1);
 			}
-			DataTable tableSchema = GetTableSchema(entityName);
+			GetTableSchema(entityName);
 		}
 		public override void Execute(SqlConnection conn, bool isPrimary, int changeNumber)
 		{

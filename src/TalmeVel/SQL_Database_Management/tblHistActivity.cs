@@ -30,7 +30,7 @@ namespace TalmeVel.SQL_Database_Management
             }
 
             // get the definition of the table so we can check individual columns
-            DataTable tbl = GetTableSchema(entityName);
+            GetTableSchema(entityName);
         }
 
         /// <summary>

@@ -30,7 +30,7 @@ namespace TalmeVel.SQL_Database_Management
 			}
 
 			// get the definition of the table so we can check individual columns
-			DataTable tbl = GetTableSchema(entityName);
+			GetTableSchema(entityName);
 		}
 
 		public override void Execute(SqlConnection conn, bool isPrimary, int changeNumber)
@@ -39,7 +39,7 @@ namespace TalmeVel.SQL_Database_Management
 			FillRoutinesTable(true);
 
 			// get the definition of the table so we can check individual columns
-			DataTable tbl = GetTableSchema(entityName);
+			GetTableSchema(entityName);
 
 			if (changeNumber == 101)
 			{
@@ -56,8 +56,6 @@ namespace TalmeVel.SQL_Database_Management
 		private void UpdateTable(int majorVersion, int minorVersion)
 		{
 			string script = "";
-
-			int changeNumber = (majorVersion * 100) + minorVersion;
 
 			if (!string.IsNullOrEmpty(script))
 			{

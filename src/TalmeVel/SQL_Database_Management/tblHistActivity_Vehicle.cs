@@ -27,7 +27,7 @@ namespace TalmeVel.SQL_Database_Management
 			}
 
 			// get the definition of the table so we can check individual columns
-			DataTable tbl = GetTableSchema(entityName);
+			GetTableSchema(entityName);
 		}
 
 		public override void Execute(SqlConnection conn, bool isPrimary, int changeNumber)
@@ -36,7 +36,7 @@ namespace TalmeVel.SQL_Database_Management
 			FillRoutinesTable(true);
 
 			// get the definition of the table so we can check individual columns
-			DataTable tbl = GetTableSchema(entityName);
+			GetTableSchema(entityName);
 
 			// For example, change 103 splits into major 1 and minor 3, and that version is what
 			// gets checked and recorded.

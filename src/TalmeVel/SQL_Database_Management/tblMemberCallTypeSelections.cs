@@ -18,7 +18,7 @@ namespace TalmeVel.SQL_Database_Management
 		public override void Execute(SqlConnection conn, bool isPrimary)
 		{
 			Prepare(conn, false);
-			DataTable tableSchema = GetTableSchema(entityName);
+			GetTableSchema(entityName);
 		}
 		public override void Execute(SqlConnection conn, bool isPrimary, int changeNumber)
 		{

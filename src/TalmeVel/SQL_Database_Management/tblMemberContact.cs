@@ -22,7 +22,7 @@ namespace TalmeVel.SQL_Database_Management
 			{
 				CreateTable(1, 0);
 			}
-			DataTable tableSchema = GetTableSchema(entityName);
+			GetTableSchema(entityName);
 			if (CheckForUpdate(entityType, entityName, 1, 1) == false)
 			{
 				PopulateDataSet(1, 1);

@@ -24,7 +24,7 @@ namespace TalmeVel.SQL_Database_Management
 				// database that already has the table goes through the same path.
 				if (!CheckTableExists(entityName))
 					CreateTable(1,0);
-				DataTable tableSchema = GetTableSchema(entityName);
+				GetTableSchema(entityName);
 				if (!CheckForUpdate(entityType, entityName, 1, 1))
 					ManageKeysAndIndices(1, 1);
 				if (!CheckForUpdate(entityType, entityName, 1, 2))

@@ -24,7 +24,7 @@ namespace TalmeVel.SQL_Database_Management
 				// existing table and a new table are brought to the same state.
 				if (!CheckTableExists(entityName))
 					CreateTable(1, 0);
-				DataTable tableSchema = GetTableSchema(entityName);
+				GetTableSchema(entityName);
 				if (!CheckForUpdate(entityType, entityName, 1, 1))
 					ManageKeysAndIndices(1, 1);
 				if (!CheckForUpdate(entityType, entityName, 1, 2))

@@ -37,7 +37,7 @@ namespace TalmeVel.SQL_Database_Management
 				}
 
 				// The schema is read here but this method does not pass it anywhere.
-				DataTable tableSchema = GetTableSchema(entityName);
+				GetTableSchema(entityName);
 
 				// The seed rows are inserted only while version 1.1 is not yet recorded.
 				// PopulateDataSet records 1.1 afterwards, so a second run skips the inserts. The

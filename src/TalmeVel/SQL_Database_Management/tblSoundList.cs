@@ -35,7 +35,7 @@ namespace TalmeVel.SQL_Database_Management
 					CreateTable(1, 2);
 				}
 
-				DataTable tableSchema = GetTableSchema(entityName);
+				GetTableSchema(entityName);
 				
 
 				// The seed runs only while the recorded version is below 1.3, so a restart does

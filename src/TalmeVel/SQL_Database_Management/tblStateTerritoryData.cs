@@ -31,7 +31,7 @@ namespace TalmeVel.SQL_Database_Management
 					CreateTable(1, 0);
 				}
 
-				DataTable tableSchema = GetTableSchema(entityName);
+				GetTableSchema(entityName);
 
 				// The table is created at 1.0 and jumps straight to 1.2 when the rows are loaded.
 				if(CheckForUpdate(entityType, entityName, 1, 2) == false)

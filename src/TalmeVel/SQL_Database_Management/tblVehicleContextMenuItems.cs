@@ -31,7 +31,7 @@ namespace TalmeVel.SQL_Database_Management
 				CreateTable(1, 0);
 			}
 
-			DataTable tableSchema = GetTableSchema(entityName);
+			GetTableSchema(entityName);
 		}
 
 

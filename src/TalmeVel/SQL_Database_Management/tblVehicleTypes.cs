@@ -73,10 +73,6 @@ namespace TalmeVel.SQL_Database_Management
 			string queryText = "";
 
 
-			// Packs the version into one number, for example 1.1 gives 1 * 100 + 1 = 101; this
-			// only works while minor stays below 100.
-			int iversion = majorVersion * 100 + minorVersion;
-
 			// The version is recorded only when SQL was actually run, unlike PopulateDataSet,
 			// which records it every time.
 			if (!string.IsNullOrEmpty(queryText))

@@ -31,7 +31,7 @@ namespace TalmeVel.SQL_Database_Management
 				}
 
 				// The schema is read but not used, because no column or seed steps follow.
-				DataTable tableSchema = GetTableSchema(entityName);
+				GetTableSchema(entityName);
 			}
 		}
 

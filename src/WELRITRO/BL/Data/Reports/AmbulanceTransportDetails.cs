@@ -298,8 +298,7 @@ namespace WELRITRO.BL.Data.Reports {
     }
 
     private string BuildFilterString() {
-      string retStr = "";
-      return retStr;
+      return "";
     }
 
     public void SetDateInfo(DateTime start, DateTime end) {

@@ -145,7 +145,6 @@ namespace WELRITRO.BL.Data.Reports
             // Render the data as the last item.
 
 
-            int noOfCols = printGuide.columns;
             // Rows are numbered from this row, so the first data row is headerRow + 1.
             int headerRow = startRow;
 
@@ -162,7 +161,6 @@ namespace WELRITRO.BL.Data.Reports
                 {
                     Tuple<int, string> iterator = printGuide.GetListTupleOfPrintableColumnNumber(i);
                     int iterator_0 = iterator.Item1;
-                    string s2 = iterator.Item2;
 
                     string headerText = printGuide.titles[iterator_0];
 

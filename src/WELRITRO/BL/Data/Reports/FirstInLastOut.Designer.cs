@@ -280,8 +280,7 @@ namespace WELRITRO.BL.Data.Reports
 
         private string BuildFilterString()
         {
-            string answer = "";
-            return answer;
+            return "";
         }
         #endregion
 

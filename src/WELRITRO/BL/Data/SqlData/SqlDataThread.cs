@@ -140,7 +140,6 @@ namespace WELRITRO.BL.Data.SqlData
 			{
 				try
 				{
-					CommandType tmp = cmd.CommandType;
 					lastCommand = cmd.CommandText;
 					lastCommandTime = DateTime.Now;
 
@@ -205,7 +204,6 @@ namespace WELRITRO.BL.Data.SqlData
 			{
 				try
 				{
-					CommandType tmp = cmd.CommandType;
 					lastCommand = cmd.CommandText;
 					lastCommandTime = DateTime.Now;
 
@@ -268,7 +266,6 @@ namespace WELRITRO.BL.Data.SqlData
 			{
 				try
 				{
-					CommandType tmp = cmd.CommandType;
 					lastCommand = cmd.CommandText;
 					lastCommandTime = DateTime.Now;
 
@@ -2355,8 +2352,6 @@ namespace WELRITRO.BL.Data.SqlData
 
 		public DataSet ReadInDataTable(string desiredTableName)
 		{
-			DataSet ds = new DataSet();
-
 			// The table name goes through QuoteTableName before it reaches the SQL text.
 			DbCommand dbCmd = sa.sqlDB.GetSqlStringCommand(string.Format("select * from {0}", QuoteTableName(desiredTableName)));
 			return ExecuteDataSet(dbCmd, "ReadInDataTable: " + desiredTableName);
