@@ -377,10 +377,10 @@ namespace WELRITRO.BL.Data
                 if (LoggedInUser.godMode) { TopMostMessageBox.Show(argEx.Message); }
                 return;
             }
-            catch (FormatException fXEx)
+            catch (FormatException formatEx)
             {
-                new ErrorLogs(fdNum, DateTime.Now, "Mail Sender(" + Emailer.EmailSender + ")", fXEx.Message).Store();
-                if (LoggedInUser.godMode) { TopMostMessageBox.Show(fXEx.Message); }
+                new ErrorLogs(fdNum, DateTime.Now, "Mail Sender(" + Emailer.EmailSender + ")", formatEx.Message).Store();
+                if (LoggedInUser.godMode) { TopMostMessageBox.Show(formatEx.Message); }
                 return;
             }
             #region catch (Exception e)

@@ -39,13 +39,13 @@ namespace WELRITRO.BL.Data
                 totalMemory = totalMemory / 1024 / 1024;
 
                 ManagementObjectSearcher Query = new ManagementObjectSearcher("SELECT * FROM Win32_OperatingSystem");
-                foreach (ManagementObject WniPART in Query.Get())
+                foreach (ManagementObject operatingSystem in Query.Get())
                 {
                     // These WMI values are in KB, so dividing by 1024 gives MB.
-                    visibleMemory = long.Parse(WniPART["TotalVisibleMemorySize"].ToString()) / 1024;
-                    freeVisibleMemory = long.Parse(WniPART["FreePhysicalMemory"].ToString()) / 1024;
-                    virtualMemory = long.Parse(WniPART["TotalVirtualMemorySize"].ToString()) / 1024;
-                    freeVirtualMemory = long.Parse(WniPART["FreeVirtualMemory"].ToString()) / 1024;
+                    visibleMemory = long.Parse(operatingSystem["TotalVisibleMemorySize"].ToString()) / 1024;
+                    freeVisibleMemory = long.Parse(operatingSystem["FreePhysicalMemory"].ToString()) / 1024;
+                    virtualMemory = long.Parse(operatingSystem["TotalVirtualMemorySize"].ToString()) / 1024;
+                    freeVirtualMemory = long.Parse(operatingSystem["FreeVirtualMemory"].ToString()) / 1024;
                 }
             }
             catch (Exception) { }

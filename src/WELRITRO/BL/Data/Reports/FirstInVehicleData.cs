@@ -394,7 +394,7 @@ namespace WELRITRO.BL.Data.Reports
             // Add the departments using these units and relabel the columns
             if (reportDataTable != null && reportDataTable.Rows.Count > 0)
             {
-                foreach (DataRow orignal in reportDataTable.Rows)
+                foreach (DataRow row in reportDataTable.Rows)
                 {
                     // A row that carries a MasterCatalog belongs to a run mastered by another
                     // department. The lookups then use that department and MasterIdx instead of
@@ -402,15 +402,15 @@ namespace WELRITRO.BL.Data.Reports
                     // listed first.
                     int idCatalog = this.fdNum;
                     // idx must be text that parses as an integer, otherwise int.Parse throws.
-                    int idIdx = int.Parse(orignal["idx"].ToString());
+                    int idIdx = int.Parse(row["idx"].ToString());
                     List<string> resources = new List<string>();
 
                     // This is true when MasterCatalog holds a value, meaning the run is linked to
                     // a master run.
-                    if (orignal["MasterCatalog"] is System.DBNull == false)
+                    if (row["MasterCatalog"] is System.DBNull == false)
                     {
-                        idCatalog = int.Parse(orignal["MasterCatalog"].ToString());
-                        idIdx = int.Parse(orignal["MasterIdx"].ToString());
+                        idCatalog = int.Parse(row["MasterCatalog"].ToString());
+                        idIdx = int.Parse(row["MasterIdx"].ToString());
                         resources.Add(SiteParameters.GetFDShortName(idCatalog));
                     }
                     // i is incremented before use, so i - 1 is the zero-based department position
@@ -442,10 +442,10 @@ namespace WELRITRO.BL.Data.Reports
                         otherAgencies += d;
 
                     }
-                    orignal["SupportAgencies"] = otherAgencies;
-                    if (orignal["MasterCatalog"] is System.DBNull == false)
+                    row["SupportAgencies"] = otherAgencies;
+                    if (row["MasterCatalog"] is System.DBNull == false)
                     {
-                        int id = int.Parse(orignal["MasterCatalog"].ToString());
+                        int id = int.Parse(row["MasterCatalog"].ToString());
                         // accessParms is indexed directly by MasterCatalog, so a catalog number
                         // must be a valid position in that list, just as fdNum is.
                         using (SqlDataThread sqlThread = new SqlDataThread(SqlDataThread.accessParms[id]))
@@ -457,17 +457,17 @@ namespace WELRITRO.BL.Data.Reports
                                 sqlThread.FillDataAdapterFromStoredProcWithArguments("GetTraumaCallMasterInfo",
                                                                                      ds,
                                                                                       "Addresses",
-                                                                                     new object[] {orignal["MasterIdx"], showArchives});
+                                                                                     new object[] {row["MasterIdx"], showArchives});
                                 // The master's address replaces the row's address only when
                                 // exactly one table with at least one row comes back. Otherwise
                                 // the row keeps the address it was loaded with.
                                 if (ds.Tables.Count == 1 && ds.Tables[0].Rows.Count > 0)
                                 {
 
-                                    orignal["ActivityAddress"] = ds.Tables[0].Rows[0]["ActivityAddress"];
-                                    orignal["ActivityCity"] = ds.Tables[0].Rows[0]["ActivityCity"];
-                                    orignal["ActivityState"] = ds.Tables[0].Rows[0]["ActivityState"];
-                                    orignal["ActivityZip"] = ds.Tables[0].Rows[0]["ActivityZip"];
+                                    row["ActivityAddress"] = ds.Tables[0].Rows[0]["ActivityAddress"];
+                                    row["ActivityCity"] = ds.Tables[0].Rows[0]["ActivityCity"];
+                                    row["ActivityState"] = ds.Tables[0].Rows[0]["ActivityState"];
+                                    row["ActivityZip"] = ds.Tables[0].Rows[0]["ActivityZip"];
 
                                 }
 

@@ -1706,14 +1706,14 @@ namespace WELRITRO.BL.Data.SqlData
 			ExecuteNonQuery(cmd, "ClearCrewAssignments");
 		}
 
-		public void AddCrewAssignments(string p1, string p2, string p3, string p4)
+		public void AddCrewAssignments(string crew1, string crew2, string crew3, string crew4)
 		{
 			string command = "AddCrewAssignments";
 			DbCommand cmd = sa.sqlDB.GetStoredProcCommand(command);
-			this.sa.sqlDB.AddInParameter(cmd, "crew1", DbType.String, p1);
-			this.sa.sqlDB.AddInParameter(cmd, "crew2", DbType.String, p2);
-			this.sa.sqlDB.AddInParameter(cmd, "crew3", DbType.String, p3);
-			this.sa.sqlDB.AddInParameter(cmd, "crew4", DbType.String, p4);
+			this.sa.sqlDB.AddInParameter(cmd, "crew1", DbType.String, crew1);
+			this.sa.sqlDB.AddInParameter(cmd, "crew2", DbType.String, crew2);
+			this.sa.sqlDB.AddInParameter(cmd, "crew3", DbType.String, crew3);
+			this.sa.sqlDB.AddInParameter(cmd, "crew4", DbType.String, crew4);
 			this.sa.sqlDB.AddInParameter(cmd, "computer", DbType.String, Identity.GetComputerIdent());
 			ExecuteNonQuery(cmd, "AddCrewAssignments");
 
@@ -1875,8 +1875,8 @@ namespace WELRITRO.BL.Data.SqlData
 			List<int> searchEntries = new List<int>();
 
 			// The 26 letters plus the two catch-all slots.
-			const int LETTERS_IN_ALPHABET = 28;
-			for (int refIdx = 0; refIdx < LETTERS_IN_ALPHABET; refIdx++)
+			const int SEARCH_SLOTS = 28;
+			for (int refIdx = 0; refIdx < SEARCH_SLOTS; refIdx++)
 			{
 				int indexToTest = GetIndexOfRowStartingWith(refIdx, roloData);
 				searchEntries.Add(indexToTest);
@@ -2468,24 +2468,24 @@ namespace WELRITRO.BL.Data.SqlData
 
 
 		/// <summary>
-		/// firstTime actually means "a name has already been written", so a comma precedes every
+		/// needsComma is set once a name has been written, so a comma precedes every
 		/// name but the first. ["Id","Name"] gives "(Id, Name)". An empty list gives "()", so the
 		/// two tables must share at least one column for the INSERT to parse.
 		/// </summary>
 		private string AddColumnNames(List<string> columnNames)
 		{
-			bool firstTime = false;
+			bool needsComma = false;
 			string sColumnNames = "(";
 
 			foreach (string sCol in columnNames)
 			{
-				if (firstTime)
+				if (needsComma)
 				{
 					sColumnNames += ", ";
 				}
 
 				sColumnNames += sCol;
-				firstTime = true;
+				needsComma = true;
 			}
 
 			sColumnNames += ")";
@@ -2494,18 +2494,18 @@ namespace WELRITRO.BL.Data.SqlData
 
 		private object AddVariableNames(List<string> columnNames)
 		{
-			bool firstTime = false;
+			bool needsComma = false;
 			string sColumnNames = "(";
 
 			foreach (string sCol in columnNames)
 			{
-				if (firstTime)
+				if (needsComma)
 				{
 					sColumnNames += ", ";
 				}
 
 				sColumnNames += ("@" + sCol);
-				firstTime = true;
+				needsComma = true;
 			}
 
 			sColumnNames += ")";

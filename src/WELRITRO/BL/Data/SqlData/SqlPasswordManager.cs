@@ -167,9 +167,9 @@ namespace WELRITRO.BL.Data.SqlData
             return parameters;
           }
         }
-        catch (XmlException xmmlExc)
+        catch (XmlException xmlExc)
         {
-          GenerateBasicParameterDataSet(parameters, xmmlExc);
+          GenerateBasicParameterDataSet(parameters, xmlExc);
           return parameters;
         }
         catch (Exception ex)
