@@ -320,7 +320,7 @@ namespace WELRITRO.BL.Data.Reports
         PopulateFilterInfo();
       }
 
-      bool neededToCloneTable = false;
+      bool hasSchema = false;
 
       if (reportDataTable != null)
       {
@@ -355,13 +355,13 @@ namespace WELRITRO.BL.Data.Reports
 
           if (addressInfo.Tables.Count > 0)
           {
-            if (!neededToCloneTable)
+            if (!hasSchema)
             {
               // The schema comes from the first database that returns a table. Rows from every
               // later database are imported into it, so all of them must have the same column
               // names.
               this.reportDataTable = addressInfo.Tables[0].Clone();
-              neededToCloneTable = true;
+              hasSchema = true;
             }
             foreach (DataRow row in addressInfo.Tables[0].Rows)
             {

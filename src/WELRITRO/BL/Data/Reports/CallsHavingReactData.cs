@@ -269,7 +269,7 @@ namespace WELRITRO.BL.Data.Reports
             {
                 PopulateFilterInfo();
             }
-            bool firstPass = false;
+            bool hasSchema = false;
             if (reportDataTable != null)
             {
                 // The previous result is disposed before the table is rebuilt from all sites.
@@ -295,10 +295,10 @@ namespace WELRITRO.BL.Data.Reports
                         {
                             // The schema comes from the first site that returns a table. Later
                             // sites' rows are imported into it by column name.
-                            if (!firstPass)
+                            if (!hasSchema)
                             {
                                 reportDataTable = addressInfo.Tables[0].Clone();
-                                firstPass = true;
+                                hasSchema = true;
                             }
                             foreach (DataRow row in addressInfo.Tables[0].Rows)
                             {

@@ -266,7 +266,7 @@ namespace WELRITRO.BL.Data.Reports
                 PopulateFilterInfo();
             }
 
-            bool isFirstTable = false;
+            bool hasSchema = false;
             DataTable combinedTableAddr = new DataTable();
             addressInfo = new DataSet();
 
@@ -287,11 +287,11 @@ namespace WELRITRO.BL.Data.Reports
                         if (addressInfo.Tables.Count > 0) {
                             // The schema comes from the first server that returns a table, and
                             // rows from later servers are imported into that schema.
-                            if (!isFirstTable) {
+                            if (!hasSchema) {
                                 //data tables from multiple separate servers may not match, so using table.Clone to build 
                                 //a general table first.
                                 combinedTableAddr = addressInfo.Tables[0].Clone();
-                                isFirstTable = true;
+                                hasSchema = true;
                             }
 
                             foreach (DataRow dRow in addressInfo.Tables[0].Rows) {
@@ -303,7 +303,7 @@ namespace WELRITRO.BL.Data.Reports
 
                 // Reset so the patient pass below clones its own schema from the first patient
                 // table it gets.
-                isFirstTable = false;
+                hasSchema = false;
                 if (combinedTableAddr != null) {
 
                     foreach (DataRow drow in combinedTableAddr.Rows) {
@@ -360,11 +360,11 @@ namespace WELRITRO.BL.Data.Reports
 
 
                         if (addrTables.Tables.Count > 0) {
-                            if (!isFirstTable) {
+                            if (!hasSchema) {
                                 //data tables from multiple separate servers may not match, so using table.Clone to build 
                                 //a general table first.
                                 reportDataTable = addrTables.Tables[0].Clone();
-                                isFirstTable = true;
+                                hasSchema = true;
                             }
 
                             foreach (DataRow dRow in addrTables.Tables[0].Rows) {
