@@ -5,7 +5,7 @@ namespace WELRITRO.BL.Data
     public class DispatchProperties<T> : DispatchPropertyBase
     {
 		/// <summary>
-		/// Keep track of the run (DispatchData) that contains this Property so that we can set the DataUpdated flag.
+		/// Keep track of the run (DispatchRun) that contains this Property so that we can set the DataUpdated flag.
 		/// </summary>
 		private DispatchRun parent;
 

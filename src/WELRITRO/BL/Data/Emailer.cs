@@ -249,7 +249,7 @@ namespace WELRITRO.BL.Data
             {
                 // No sends happen while the ping status is false; messages stay queued until it
                 // turns true again.
-                while (MailBufferQueue.Count > 0 && !(mailThreadDone) && pingStatusOK) //GH-2266 pingStatusOK confirming mail server is available
+                while (MailBufferQueue.Count > 0 && !(mailThreadDone) && pingStatusOK) // pingStatusOK confirming mail server is available
                 {
 					if (MailBufferQueue.TryPeek(out MailForFD mfd))
 					{
@@ -309,7 +309,7 @@ namespace WELRITRO.BL.Data
 				}
                 // Pauses between polls so the outer loop does not spin on an empty or blocked
                 // queue.
-                if (!mailThreadDone) Thread.Sleep(threadDelay);//GH-3331 fix: Email thread takes up 19% CPU time - 2.0.0.105
+                if (!mailThreadDone) Thread.Sleep(threadDelay);// keeps the e-mail thread from taking up 19% CPU time
             }
         }
         /// <summary>
@@ -423,7 +423,7 @@ namespace WELRITRO.BL.Data
         public void Stop()
         {
             mailThreadDone = true;
-            // GH-1707 Need to join the thread to have it ended before DB was (sometimes) closed and deleted for unit testing (Delete_while_in_use)
+            // Need to join the thread to have it ended before DB was (sometimes) closed and deleted for unit testing (Delete_while_in_use)
             // Having the DB not be accesable causes some stray mail go to a real send attempt while testing
             if (mailThread != null)
             {
@@ -444,7 +444,6 @@ namespace WELRITRO.BL.Data
         public MailMessage mm;
         public int fdNum;
 
-        //GH-1714 GH-1102 MailForFD
         public DateTime pauseUntil;
         private MailForFD() { }
         public MailForFD(MailMessage mm, int fdNum)

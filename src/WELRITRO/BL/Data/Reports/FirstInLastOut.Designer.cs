@@ -256,7 +256,7 @@ namespace WELRITRO.BL.Data.Reports
                 const string USER_NAME = "";
                 const PrintDataTable.PRINTTYPE PRINTOUT_TYPE = PrintDataTable.PRINTTYPE.Print;
 
-                //Construct our DataToPrinter printing object
+                //Construct our PrintDataTable printing object
                 using (PrintDataTable ptd = new PrintDataTable(dateInfo, filterInfo, Environment.UserName,
                     dt, printGuide, REPORT_TITLE, ENTITY_NAME, PRINTOUT_TYPE, USER_NAME))
                 {
