@@ -215,14 +215,14 @@ namespace WELRITRO.BL.Data.Reports
                 DataTable dt = myExcelData.DefaultView.ToTable();
 
                 //Define our parameters.
-                string TITLE_OF_REPORT = "First-In - Last-Out Times : " + @SiteParameters.GetFDAcronym(fdNum);
-                const string REPORT_FILE_NAME = "First-In - Last-Out Times";
-                const string MAIL_ITEM_CLASS = "";
-                const bool OPEN_IN_EXCEL = true;
+                string DOCUMENT_NAME = "First-In - Last-Out Times : " + @SiteParameters.GetFDAcronym(fdNum);
+                const string DOCUMENT_TITLE = "First-In - Last-Out Times";
+                const string HEADER_NAME_HIGHLIGHTING_IF_EMPTY = "";
+                const bool ALTERNATE_LINE_COLORING = true;
 
                 //Construct our DataToExcel printing object.
                 using (DataToExcel dte = new DataToExcel(dateInfo, filterInfo, Environment.UserName, dt, printGuide,
-                    TITLE_OF_REPORT, REPORT_FILE_NAME, MAIL_ITEM_CLASS, OPEN_IN_EXCEL))
+                    DOCUMENT_NAME, DOCUMENT_TITLE, HEADER_NAME_HIGHLIGHTING_IF_EMPTY, ALTERNATE_LINE_COLORING))
                 {
                     dte.Execute();
                 }
@@ -251,14 +251,14 @@ namespace WELRITRO.BL.Data.Reports
                 dt.Columns.Remove(dt.Columns["DispatchTime"]);
 
                 //Define our parameters.
-                string REPORT_TITLE = "First-In / Last-Out Times : " + @SiteParameters.GetFDAcronym(fdNum);
-                string ENTITY_NAME = "First-In / Last-Out Times : " + @SiteParameters.GetFDAcronym(fdNum);
-                const string USER_NAME = "";
+                string DOCUMENT_NAME = "First-In / Last-Out Times : " + @SiteParameters.GetFDAcronym(fdNum);
+                string DOCUMENT_TITLE = "First-In / Last-Out Times : " + @SiteParameters.GetFDAcronym(fdNum);
+                const string HEADER_NAME_HIGHLIGHTING_IF_EMPTY = "";
                 const PrintDataTable.PRINTTYPE PRINTOUT_TYPE = PrintDataTable.PRINTTYPE.Print;
 
                 //Construct our PrintDataTable printing object
                 using (PrintDataTable ptd = new PrintDataTable(dateInfo, filterInfo, Environment.UserName,
-                    dt, printGuide, REPORT_TITLE, ENTITY_NAME, PRINTOUT_TYPE, USER_NAME))
+                    dt, printGuide, DOCUMENT_NAME, DOCUMENT_TITLE, PRINTOUT_TYPE, HEADER_NAME_HIGHLIGHTING_IF_EMPTY))
                 {
                     ptd.Execute();
                 }
