@@ -639,7 +639,6 @@ namespace SqlServerStandIn
 
 		SqlType DataType()
 		{
-			Token t = Cur;
 			string name = Ident();
 			if (Op(".")) { p++; name = Ident(); } // sys.int etc.
 			if (IsKw(Cur, "varying")) p++;

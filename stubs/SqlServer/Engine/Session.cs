@@ -846,7 +846,6 @@ namespace SqlServerStandIn
 				f.Vars[prm.Name] = new Variable { Type = prm.Type, Value = Values.ConvertTo(Eval(prm.Default, EmptyEnv(f)), prm.Type) };
 			}
 			bool savedNoCount = noCount;
-			int savedTran = tranCount;
 			Enter();
 			try { RunList(h.Body, f); }
 			catch (UnsupportedException e) { throw NotRun(r.Name, e); }
