@@ -588,13 +588,13 @@ namespace WELRITRO.BL.Data
                 {
                     List<string> contactRef = new List<string>();
 
-                    int messageStartType = (unlink) ? (int)NotificationMessageType.UnlinkMessage : (int)NotificationMessageType.BaseMessage;
-                    int messageEndType = (unlink) ? (int)NotificationMessageType.UnlinkMessage : (int)NotificationMessageType.FullMessage;
+                    NotificationMessageType messageStartType = (unlink) ? NotificationMessageType.UnlinkMessage : NotificationMessageType.BaseMessage;
+                    NotificationMessageType messageEndType = (unlink) ? NotificationMessageType.UnlinkMessage : NotificationMessageType.FullMessage;
                     NotificationMessageType currentMessageType;
 
                     // Walks the enum from Base to Full, so these values must stay contiguous and
                     // ordered; for a cancel only Unlink is sent.
-                    for (currentMessageType = (NotificationMessageType)messageStartType; (int)currentMessageType <= messageEndType; currentMessageType++)
+                    for (currentMessageType = messageStartType; currentMessageType <= messageEndType; currentMessageType++)
                     {
                         contactRef = notification.GetRecipients(currentMessageType);
                         if (contactRef.Count > 0)
@@ -630,11 +630,11 @@ namespace WELRITRO.BL.Data
             {
                 List<string> contactRef = new List<string>();
 
-                int messageStartType = (unlink) ? (int)NotificationMessageType.UnlinkMessage : (int)NotificationMessageType.BaseMessage;
-                int messageEndType = (unlink) ? (int)NotificationMessageType.UnlinkMessage : (int)NotificationMessageType.FullMessage;
+                NotificationMessageType messageStartType = (unlink) ? NotificationMessageType.UnlinkMessage : NotificationMessageType.BaseMessage;
+                NotificationMessageType messageEndType = (unlink) ? NotificationMessageType.UnlinkMessage : NotificationMessageType.FullMessage;
                 NotificationMessageType currentMessageType;
 
-                for (currentMessageType = (NotificationMessageType)messageStartType; (int)currentMessageType <= messageEndType; currentMessageType++)
+                for (currentMessageType = messageStartType; currentMessageType <= messageEndType; currentMessageType++)
                 {
                     contactRef = notification.GetRecipients(currentMessageType);
                     if (contactRef.Count > 0)
