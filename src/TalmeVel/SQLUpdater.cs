@@ -71,14 +71,14 @@ namespace TalmeVel
       {
         try
         {
-          string temp = sr.ReadLine();
-          if (!string.IsNullOrEmpty(temp))
+          string line = sr.ReadLine();
+          if (!string.IsNullOrEmpty(line))
           {
-            temp = temp.Trim();
-            if (string.IsNullOrEmpty(temp) || temp.StartsWith("//"))
+            line = line.Trim();
+            if (string.IsNullOrEmpty(line) || line.StartsWith("//"))
               continue;
 
-            string[] item = temp.Trim().Split(',');
+            string[] item = line.Trim().Split(',');
 
             // Type names may be written without the namespace; the prefix is added here once, so
             // "spArchiveRecords" becomes "SQL_Database_Management.spArchiveRecords".
@@ -96,7 +96,7 @@ namespace TalmeVel
               workItems.Add(new SqlWorkItems(item[0], item[1], item[2]));
             }
           }
-          else if (temp == null)
+          else if (line == null)
             wantExit = true;
         }
         catch (IOException)
@@ -125,7 +125,7 @@ namespace TalmeVel
 
       // Copies the list so the splash screen gets its own list instead of the one the threads
       // share.
-      var items = updateElements.Select((elem) => { return elem; }).ToList();
+      var items = updateElements.ToList();
 
       EventDispatcher.TriggerSplashScreenUpdaterEvent(this, new SplashScreenUpdaterEventArgs(items, workItems.Count));
 
