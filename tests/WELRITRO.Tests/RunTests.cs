@@ -130,7 +130,7 @@ namespace WELRITRO.Tests
 						Assert.Equal("", reopened.dpDisposition.Value);
 					}
 
-					// A ZIP+4 is left off the save; the rest of the change is saved.
+					// A ZIP+4 is saved as its five-digit part, with the rest of the change.
 					run.dpZip.UpdateFromApp("21601-1234");
 					run.dpNature.UpdateFromApp("Shed fire");
 					run.ProcessUpdates();
