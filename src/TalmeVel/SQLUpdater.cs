@@ -335,7 +335,7 @@ namespace TalmeVel
           {
             OpenDatabase(tData);
           }
-          catch (SqlException e)
+          catch (Exception e)
           {
             if (wantDebug)
               TopMostMessageBox.Show("Failed opening database." + Environment.NewLine + e.Message);
@@ -376,8 +376,8 @@ namespace TalmeVel
         tData.mostRecentVersionUpdate = GetLastVersion(tData).Trim();
 
         // Checked again here so the version is written only while the database is still older than
-        // this build.
-        if (!VersionNewEnough(tData.mostRecentVersionUpdate, tData.thisVersion))
+        // this build, and only when no step failed, so the next start runs the steps again.
+        if (!tData.stepFailed && !VersionNewEnough(tData.mostRecentVersionUpdate, tData.thisVersion))
         {
           SQL_Database_Management.VersionUpdater vUpdate = new SQL_Database_Management.VersionUpdater(tData.conn, tData.thisVersion, tData.majV, tData.minV);
           vUpdate.Execute();
@@ -400,7 +400,8 @@ namespace TalmeVel
         try
         {
           // Type names are resolved under the TalmeVel namespace. A missing type or a failing step
-          // only shows a message, and the rest of the steps still run.
+          // shows a message and keeps the version from being written; the rest of the steps still
+          // run.
           SQL_Database_Management.SqlDbMgmt spAction = (SQL_Database_Management.SqlDbMgmt)Activator.CreateInstance(Type.GetType("TalmeVel." + currItem.ItemTypeString));
 
           if (currItem.ChangeVersion == -1)
@@ -411,6 +412,7 @@ namespace TalmeVel
         catch (Exception e)
         {
           Trace.WriteLine(e.Message);
+          tData.stepFailed = true;
           TopMostMessageBox.Show("Installer missing reference for " + currItem.ItemTypeString,
                                                           "WELRITRO Dispatch Installer");
         }

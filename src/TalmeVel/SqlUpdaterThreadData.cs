@@ -30,6 +30,10 @@ namespace TalmeVel
 
 		public bool Finished;
 		public bool noDbaseConnection;
+		/// <summary>
+		/// Set when a step threw, so the version is not written and the next start runs the steps again.
+		/// </summary>
+		public bool stepFailed;
 		public bool runningOldSoftware;
 		/// <summary>
 		/// The LatestSoftwareVersion read from the database's SiteParameters.

@@ -1,13 +1,16 @@
 using System;
+using System.Collections.Generic;
 using System.Data;
 using System.Data.SqlClient;
 using System.Drawing;
 using System.IO;
 using System.Reflection;
 using System.Text;
+using System.Threading.Tasks;
 using System.Windows.Forms;
 using Microsoft.Practices.EnterpriseLibrary.Data;
 using Microsoft.Practices.EnterpriseLibrary.Data.Sql;
+using TalmeVel;
 using WELRITRO.BL.Data;
 using WELRITRO.BL.Data.SqlData;
 using Xunit;
@@ -48,6 +51,14 @@ namespace WELRITRO.Tests
 				using (SqlPasswordManager passwords = new SqlPasswordManager())
 					for (int i = 0; i < 2; i++)
 						Assert.Equal("DEFAULT_PASSWORD_PLACEHOLDER", passwords.GetSchemaPassword("sql-dispatch01", "WELRITRO", "cad"));
+
+				// A damaged credentials file leaves the database out at the installer's second open,
+				// and the program goes on.
+				File.WriteAllBytes(file, new byte[] { 1, 2, 3, 4, 5 });
+				SQLUpdater.PrepStaticItems(false);
+				SqlUpdaterThreadData damaged = new SqlUpdaterThreadData() { serverName = "sql-dispatch01", serverCatalog = "WELRITRO", userID = "cad", workElement = 1 };
+				Assert.True(Task.Run(() => new SQLUpdater(new List<SqlUpdaterThreadData> { damaged }).ExecuteUpdater()).Wait(TimeSpan.FromSeconds(30)));
+				Assert.True(damaged.noDbaseConnection);
 			}
 			finally
 			{
