@@ -27,10 +27,10 @@ namespace TalmeVel.SQL_Database_Management
 			FillRoutinesTable(true);
 
 			// The procedure is only regenerated when CheckForUpdate reports the stored version is
-			// not current; raise the 1.14 pair here and in the call together whenever the SQL body
+			// not current; raise the 1.15 pair here and in the call together whenever the SQL body
 			// changes.
-			if (!CheckForUpdate(entityType, entityName, 1, 14))
-				this.InstallRoutine(1, 14);
+			if (!CheckForUpdate(entityType, entityName, 1, 15))
+				this.InstallRoutine(1, 15);
 		}
 
 		public override void Execute(SqlConnection conn, bool isPrimary, int changeNumber)
@@ -178,7 +178,7 @@ namespace TalmeVel.SQL_Database_Management
 							if (@activityType is not null)
 							begin
 								declare @abbr nvarchar (200)
-								select @abbr = abbr from ActivityTypes where idx = @activityType
+								set @abbr = (select abbr from ActivityTypes where idx = @activityType)
 								update @callIndices set abbr = @abbr where recIdx = @ctr
 							end
 						end

@@ -18,9 +18,9 @@ namespace TalmeVel.SQL_Database_Management
 		{
 			Prepare(conn, false);
 			FillRoutinesTable(true);
-			if (!CheckForUpdate(entityType, entityName, 1, 5))
+			if (!CheckForUpdate(entityType, entityName, 1, 6))
 			{
-				InstallRoutine(1, 5);
+				InstallRoutine(1, 6);
 			}
 		}
 
@@ -38,8 +38,8 @@ namespace TalmeVel.SQL_Database_Management
 			// can walk them. The loop fills ActivityType from ActivityTypes only for rows with a
 			// null MasterCatalog; rows with a master keep a null ActivityType. When nothing
 			// matches, max(idx) is null, so @ctr < @limit is unknown and the loop never runs. If
-			// no ActivityTypes row matches, @activityType keeps the value from the previous row,
-			// because a select that finds nothing leaves the variable unchanged.
+			// no ActivityTypes row matches, @activityType is set to null, so a row never takes the
+			// type of the row before it.
 			sql = sql + @" " + entityType + @" [dbo].[" + entityName + @"]
 					@fdNum as nvarchar(10),
 					@runNumber as nvarchar(200),
@@ -118,7 +118,7 @@ namespace TalmeVel.SQL_Database_Management
 						select @mCat = MasterCatalog, @activityTypeInt = activityTypeInt from @t1 where idx = @ctr
 						if (@mCat is null)
 						begin
-							select @activityType = LTRIM(RTRIM(abbr)) from ActivityTypes where idx = @activityTypeInt
+							set @activityType = (select LTRIM(RTRIM(abbr)) from ActivityTypes where idx = @activityTypeInt)
 							update @t1 set ActivityType = @activityType where idx = @ctr
 						end
 					end
