@@ -21,15 +21,15 @@ namespace TalmeVel.SQL_Database_Management
 
         /// <summary>
         /// Runs on both primary and non-primary connections, unlike the lookup procedures; the
-        /// procedure is reinstalled only when the stored version is not 1.1.
+        /// procedure is reinstalled only when the stored version is not 1.2.
         /// </summary>
         public override void Execute(SqlConnection conn, bool isPrimary)
         {
             Prepare(conn, false);
             FillRoutinesTable(true);
-            if (!CheckForUpdate(entityType, entityName, 1, 1))
+            if (!CheckForUpdate(entityType, entityName, 1, 2))
             {
-                InstallRoutine(1, 1);
+                InstallRoutine(1, 2);
             }
         }
         public override void Execute(SqlConnection conn, bool isPrimary, int changeNumber)
@@ -88,7 +88,7 @@ namespace TalmeVel.SQL_Database_Management
 								begin
 									set @part1 = substring(@origRun, 1, @startPos - 1)
 									set @part2 = SUBSTRING(@origRun, @startPos + 1, len(@origRun) - @startPos)
-									set @runNum = CONVERT(integer, @part2)
+									set @runNum = TRY_CONVERT(integer, @part2)
 									-- print '[' + @origRun + ']' + ' becomes [' + @part1 + '] [' + @part2 + '] ' + convert(varchar, @runNum)
 				
 									set @part2 = '0000000000' + @part2

@@ -38,11 +38,12 @@ namespace SqlServerStandIn
 				case "scope_identity": ArgCount(fx, 0, 0); return env.Frame.ScopeIdentity;
 				case "isnull": ArgCount(fx, 2, 2); { object a = Arg(fx, 0, env); if (a != null) return a; if (IsNullLiteral(fx.Args[0])) return Arg(fx, 1, env); Column bc; return Values.ConvertTo(Arg(fx, 1, env), TypeOf(fx.Args[0], env, out bc)); }
 				case "coalesce": foreach (var a in fx.Args) { object v = Eval(a, env); if (v != null) return v; } return null;
-				case "convert":
+				case "convert": case "try_convert":
 					{
 						object v = Arg(fx, 0, env);
 						int style = fx.Args.Count > 1 ? Int(Arg(fx, 1, env) ?? 0) : 0;
-						return Values.ConvertTo(v, fx.CastType, style);
+						try { return Values.ConvertTo(v, fx.CastType, style); }
+						catch (SqlErrorException) when (fx.Name == "try_convert") { return null; }
 					}
 				case "ltrim": ArgCount(fx, 1, 1); { string s = Str(Arg(fx, 0, env)); return s == null ? null : s.TrimStart(' '); }
 				case "rtrim": ArgCount(fx, 1, 1); { string s = Str(Arg(fx, 0, env)); return s == null ? null : s.TrimEnd(' '); }
@@ -278,7 +279,7 @@ namespace SqlServerStandIn
 						for (int i = 0; i < fx.Args.Count; i++) if (!IsNullLiteral(fx.Args[i])) t = SqlType.Higher(t, argType(i));
 						return t ?? SqlType.Int;
 					}
-				case "convert": return fx.CastType;
+				case "convert": case "try_convert": return fx.CastType;
 				case "ltrim": case "rtrim": case "left": case "right": case "substring": case "upper":
 					{
 						var t = argType(0);

@@ -1180,7 +1180,7 @@ namespace SqlServerStandIn
 			ExpectOp("(");
 			switch (f.Name)
 			{
-				case "convert":
+				case "convert": case "try_convert":
 					if (f.Schema != null) break;
 					f.CastType = CastType(); ExpectOp(",");
 					f.Args.Add(Expression());
