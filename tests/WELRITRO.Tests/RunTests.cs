@@ -167,7 +167,10 @@ namespace WELRITRO.Tests
 
 			Vehicles.SetVehicleColorStatus(0, "E14A", 2);
 			Vehicles.SetVehicleCrewList(0, "E14A", "Smith, John; Lee Ann");
+			// A window's list from before the rebuild keeps its vehicles.
+			List<Vehicle> held = vehicles.GetAgencyVehicleList(0);
 			vehicles.RebuildVehicleList();
+			Assert.Contains(held, v => v.VehicleName == "E14A");
 			Assert.Equal(2, Vehicles.GetVehicleColorStatus(0, "E14A"));
 			Assert.Equal("Smith, John; Lee Ann", Vehicles.GetVehicleCrewList(0, "E14A"));
 			Assert.Equal(0, Vehicles.GetVehicleColorStatus(0, "M14A"));

@@ -107,7 +107,8 @@ namespace WELRITRO.BL.Data
         /// <summary>
         /// Rebuilds one inner list per entry in SqlDataThread.accessParms, in the same order, so
         /// the list index equals fdNum. Clearing and refilling under the lock means no reader sees
-        /// a half-built list. The forceReload flag bypasses the loaded check.
+        /// a half-built list; a list handed out before keeps its vehicles. The forceReload flag
+        /// bypasses the loaded check.
         /// </summary>
         private void Load(bool forceReload = false)
         {
@@ -123,10 +124,6 @@ namespace WELRITRO.BL.Data
                 }
                 else
                 {
-                    foreach (List<Vehicle> v in allDeptVehicles)
-                    {
-                        v.Clear();
-                    }
                     allDeptVehicles.Clear();
                 }
 
