@@ -50,8 +50,13 @@ namespace WELRITRO.BL.Data.Weather
 		/// <param name="e">event arguments</param>
 		public static void IncomingWeatherRequest(object sender, EventArgsWeatherRequest e)
 		{
-			// While the network is reported down, no request is made and no response is raised.
-			if (!PingStatusOK) return;
+			// While the network is reported down, no request is made; a failed response is raised, so
+			// the caller waiting for it goes on.
+			if (!PingStatusOK)
+			{
+				EventDispatcher.TriggerWeatherResponse(sender, new EventArgsWeatherResponse(false, "", "", "", ""));
+				return;
+			}
 			var url = "";
 			url = SiteParameters.GetSiteParameterValue(0, "WeatherServiceUrl", "http://dataservice.accuweather.com")[0] + "/locations/v1/cities/search?apikey=" + SiteParameters.GetSiteParameterValue(0, "WeatherApiKey", "YOUR_API_KEY")[0] + "&q=!CITY!%2C!ST!&details=false";
 			// City and state are inserted without URL encoding, so spaces or symbols pass straight
@@ -119,8 +124,8 @@ namespace WELRITRO.BL.Data.Weather
 				}
 
 			}
-			// A response is raised for every request that passes the ping check, so listeners see
-			// failures as ok false rather than silence.
+			// A response is raised for every request, so listeners see failures as ok false rather
+			// than silence.
 			EventDispatcher.TriggerWeatherResponse(sender,new EventArgsWeatherResponse(ok,city,state,zip,message));
 		}
 
