@@ -120,6 +120,9 @@ namespace WELRITRO.Tests
 			IncidentNotificationMessage message = new IncidentNotificationMessage(false);
 			message.DetermineMapText("56 W Main St", "Westminster", "MD", "21157");
 			Assert.Contains("maps.google.com/maps?q=N39.5753+W76.996", message.GetFullBody());
+			// The subject keeps the street address.
+			message.DetermineSubject("[xxFD]", "E7");
+			Assert.Equal("[xxFD]:56 W Main St (E7)", message.subject);
 			Assert.Equal(-76.996, db.Scalar("select Lng from PositionRecord where location = @p0 and Lat = @p1", "56 W Main St, Westminster MD", 39.5753));
 
 			// An address the geocoder doesn't know takes its stored position, and is not stored again.

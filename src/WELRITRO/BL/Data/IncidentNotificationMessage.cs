@@ -176,14 +176,17 @@ namespace WELRITRO.BL.Data
             {
                 // Last fallback treats the call address itself as a coordinate string.
                 placeLocation = Mapping.LocationConverter.ConvertLocationToLatLong(callAddress);
+
+                // Only such an address is shown as its point, so later subjects show e.g.
+                // "N41.5 W81.7"; a latitude of exactly 0 prints as "S", a longitude of 0 as "W".
+                // A street address keeps its text.
+                if (placeLocation.HasValue)
+                    address = string.Format("{0}{1} {2}{3}", placeLocation.Value.Lat > 0 ? "N" : "S", Math.Abs(placeLocation.Value.Lat), placeLocation.Value.Lng > 0 ? "E" : "W", Math.Abs(placeLocation.Value.Lng));
             }
 
             if (placeLocation.HasValue)
             {
                 isWorldAddress = true;
-                // Any resolved point replaces the street address, so later subjects show e.g.
-                // "N41.5 W81.7"; a latitude of exactly 0 prints as "S", a longitude of 0 as "W".
-                address = string.Format("{0}{1} {2}{3}", placeLocation.Value.Lat > 0 ? "N" : "S", Math.Abs(placeLocation.Value.Lat), placeLocation.Value.Lng > 0 ? "E" : "W", Math.Abs(placeLocation.Value.Lng));
             }
 
             if (placeLocation.HasValue)
