@@ -72,13 +72,13 @@ namespace WELRITRO.Tests
 			try
 			{
 				EventDispatcher.CallAutoComplete(this, new AutoCompleteEventArgs() { Text = "100 N C", Prefer = "MD" });
-				Assert.True(SpinWait.SpinUntil(() => hints.Count > 0, 5000));
+				Assert.True(SpinWait.SpinUntil(() => { lock (hints) return hints.Count > 0; }, 5000));
 				Assert.Equal(new[] { "100 N Charles St , Baltimore, MD  21201", "100 N Centre St , Cumberland, MD  21502" }, hints[0].suggestions);
 				Assert.Equal("21502", (string)hints[0].serverHints[1]["zipcode"]);
 
 				// The SDK's candidate is geocoded; the street as entered names no address and gets no position.
 				EventDispatcher.ValidateAddress(this, new AddressValidateEventArgs() { fullAddress = "100 n charles, Baltimore, MD", street = "100 n charles", city = "Baltimore", state = "MD" });
-				Assert.True(SpinWait.SpinUntil(() => validated.Count >= 2, 5000));
+				Assert.True(SpinWait.SpinUntil(() => { lock (validated) return validated.Count >= 2; }, 5000));
 				Assert.Equal("100 N Charles St", validated[0].candidate.StreetLine);
 				Assert.Equal("Baltimore", validated[0].city);
 				Assert.Equal(39.2917, validated[0].googleLatitude);
